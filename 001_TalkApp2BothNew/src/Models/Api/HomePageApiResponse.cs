@@ -1,0 +1,18 @@
+using TalkApp2BothNew.Enums;
+using TalkApp2BothNew.Interfaces;
+
+namespace TalkApp2BothNew.Models.Api
+{
+    /// <summary>
+    /// Standard result fields plus the home page content.
+    /// </summary>
+    public class HomePageApiResponse : IApiResponse
+    {
+        public bool Result { get; set; }
+        public ErrorCodes ErrCode { get; set; }
+        public string ErrMsg { get; set; }
+        public string CustErrMsg { get; set; }
+
+        public HomePage PageData { get; set; }
+    }
+}

@@ -1,0 +1,26 @@
+using TalkApp2BothNew.Interfaces;
+using TalkApp2BothNew.Enums;
+namespace TalkApp2BothNew.Models.Api
+{
+  /// <summary>
+  /// Logout reply carries only the common result and error fields.
+  /// </summary>
+  public class LogoutApiResponse : IApiResponse
+  {
+    //実行可否
+    public bool Result { get; set; }
+    /// <summary>
+    /// エラーコード
+    /// </summary>
+    public ErrorCodes ErrCode { get; set; }
+    /// <summary>
+    /// エラーメッセージ(非公開）
+    /// </summary>
+    public string ErrMsg { get; set; }
+    /// <summary>
+    /// エラーメッセージ（顧客公開用））
+    /// </summary>
+    public string CustErrMsg { get; set; }
+
+  }
+}

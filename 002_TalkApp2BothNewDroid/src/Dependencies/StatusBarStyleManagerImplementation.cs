@@ -1,0 +1,49 @@
+using Android.Content.Res;
+using Android.OS;
+using Android.Views;
+using Android.Widget;
+using System;
+using TalkApp2BothNew.Droid.Dependencies;
+using TalkApp2BothNew.Enums;
+using TalkApp2BothNew.Interfaces;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace TalkApp2BothNew.Droid.Dependencies
+{
+    public class StatusBarStyleManagerImplementation : IStatusBarStyleManager
+    {
+        [Obsolete]
+        public void SetStatusBarStyle(string bgColorRGB, StatusBarTextEnum flag)
+        {
+            // SetStatusBarColor exists only from API 21; older devices are left unchanged.
+            if ((int)Build.VERSION.SdkInt >= 21)
+            {
+                var currentWindow = GetCurrentWindow();
+                // ParseColor accepts forms like "#RRGGBB" and throws for strings it cannot parse.
+                currentWindow.SetStatusBarColor(Android.Graphics.Color.ParseColor(bgColorRGB));
+                if ((int)Build.VERSION.SdkInt >= 23 && flag == StatusBarTextEnum.Dark)
+                {
+                    currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.Visible;
+                }
+                else
+                {
+                    currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
+                }
+            }
+        }
+
+        [Obsolete]
+        private Window GetCurrentWindow()
+        {
+            // Throws InvalidCastException unless the current Forms context is MainActivity.
+            var x = (MainActivity)Xamarin.Forms.Forms.Context;
+            var currentWindow = x.Window;
+            // The bar colour is drawn only once translucent status is cleared and the window draws
+            // system bar backgrounds.
+            currentWindow.ClearFlags(WindowManagerFlags.TranslucentStatus);
+            currentWindow.AddFlags(WindowManagerFlags.DrawsSystemBarBackgrounds);
+            return currentWindow;
+        }
+    }
+}
