@@ -20,11 +20,11 @@ namespace TalkApp2BothNew
     {
         public static readonly string appVersion = "2.3.6";
         public static readonly string facebookAppID = "YOUR_FACEBOOK_APP_ID";
-        public static readonly string apiUri = "https://service.example/AppApi/Api.aspx";
-        public static readonly string cacheFileUri = "https://files.service.example/AppCache/";
-        public static readonly string talkShoppingFileWebUrl = "https://files.service.example/TalkShoppingDataFile/";
-        public static readonly string onlineMessageSiteUrl = "https://service.example/AppOnlineMessage/";
-        public static readonly string talkMemberSiteUrl = "https://service.example/Member/";
+        public static readonly string apiUri = ServerUri("https://service.example/AppApi/Api.aspx");
+        public static readonly string cacheFileUri = ServerUri("https://files.service.example/AppCache/");
+        public static readonly string talkShoppingFileWebUrl = ServerUri("https://files.service.example/TalkShoppingDataFile/");
+        public static readonly string onlineMessageSiteUrl = ServerUri("https://service.example/AppOnlineMessage/");
+        public static readonly string talkMemberSiteUrl = ServerUri("https://service.example/Member/");
         public static readonly string memberFileName = "Member.dat";
         //是否已設定過狀態列的高度
         public static bool StatusBarHeightIsSetting { get; set; }= false;
@@ -51,7 +51,7 @@ namespace TalkApp2BothNew
         public static AppTheme AppTheme { get; set; }=new AppTheme();
 
         public static readonly int talkID = 195;
-        public static readonly string talkUri = "https://channel.service.example";
+        public static readonly string talkUri = ServerUri("https://channel.service.example");
         public static string TalkName { get { return $"示範頻道 Demo Channel"; } }
         public static NotificationPayload notificationPayload = null;
 
@@ -61,6 +61,19 @@ namespace TalkApp2BothNew
         public static string AndroidNotificationChannelID => $"TalkApp-{talkID}";
         public static string AndroidNotificationChannelName => (App.TalkName)+"通知";
         public static string AndroidNotificationChannelDescription => "";
+
+        /// <summary>
+        /// The environment variable TALKAPP_SERVER (e.g. http://127.0.0.1:5080), when set, takes the
+        /// place of the scheme, host and port; the path stays.
+        /// </summary>
+        internal static string ServerUri(string uri)
+        {
+            string server = Environment.GetEnvironmentVariable("TALKAPP_SERVER");
+            if (string.IsNullOrEmpty(server))
+                return uri;
+            int pathStart = uri.IndexOf('/', uri.IndexOf("//") + 2);
+            return server.TrimEnd('/') + (pathStart < 0 ? "" : uri.Substring(pathStart));
+        }
 
         internal static void NavigateRootPage(ContentPage page, bool useNaviPage = true)
         {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Services;
-using TalkApp2BothNew.Utility;
 using TalkApp2BothNew.ViewModels;
 using Xamarin.Forms;
 

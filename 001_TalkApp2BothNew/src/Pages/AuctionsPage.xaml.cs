@@ -2,7 +2,6 @@ using FFImageLoading.Forms;
 using System;
 using System.Collections.ObjectModel;
 using TalkApp2BothNew.Enums;
-using TalkApp2BothNew.Formatters;
 using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Models;
 using TalkApp2BothNew.Models.Api;

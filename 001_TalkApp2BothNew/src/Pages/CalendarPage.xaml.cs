@@ -5,7 +5,6 @@ using Xamarin.Forms.Xaml;
 
 using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Interfaces;
-using TalkApp2BothNew.Static;
 
 namespace TalkApp2BothNew.Pages
 {

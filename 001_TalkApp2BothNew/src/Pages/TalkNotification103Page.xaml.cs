@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 using PageOrien = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 using TalkApp2BothNew.Enums;
-using TalkApp2BothNew.Extentions;
 
 using Newtonsoft.Json.Linq;
 using TalkApp2BothNew.Models;

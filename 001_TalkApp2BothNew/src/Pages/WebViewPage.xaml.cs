@@ -5,7 +5,6 @@ using TalkApp2BothNew.UserCtrls;
 using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Models;
-using TalkApp2BothNew.CommonTypes;
 
 namespace TalkApp2BothNew.Pages
 {

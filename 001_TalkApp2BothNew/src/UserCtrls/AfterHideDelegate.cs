@@ -1,0 +1,4 @@
+namespace TalkApp2BothNew.UserCtrls
+{
+    public delegate void AfterHideDelegate();
+}
