@@ -9,6 +9,7 @@ using Xamarin.Forms.Xaml;
 using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Services;
 using TalkApp2BothNew.Models;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

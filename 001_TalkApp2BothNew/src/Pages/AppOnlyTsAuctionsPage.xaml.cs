@@ -13,6 +13,7 @@ using TalkApp2BothNew.Converters;
 
 using CarouselView.FormsPlugin.Abstractions;
 using FFImageLoading.Transformations;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages {
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -8,6 +8,7 @@ using TalkApp2BothNew.Models;
 using TalkApp2BothNew.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

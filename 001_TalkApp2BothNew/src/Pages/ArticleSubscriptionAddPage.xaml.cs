@@ -9,6 +9,7 @@ namespace TalkApp2BothNew.Pages {
     using TalkApp2BothNew.Services;
     using Xamarin.Forms;
     using Xamarin.Forms.Xaml;
+    using Device = Xamarin.Forms.Device;
     
     
     [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]

@@ -9,6 +9,7 @@ using TalkApp2BothNew.Services;
 using TalkApp2BothNew.UserCtrls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

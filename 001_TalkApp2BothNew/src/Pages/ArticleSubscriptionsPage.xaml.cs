@@ -8,6 +8,7 @@ using TalkApp2BothNew.Services;
 using TalkApp2BothNew.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

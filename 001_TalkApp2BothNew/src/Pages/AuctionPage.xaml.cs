@@ -8,6 +8,7 @@ using TalkApp2BothNew.Models;
 using TalkApp2BothNew.Models.Api;
 using TalkApp2BothNew.Services;
 using TalkApp2BothNew.Interfaces;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

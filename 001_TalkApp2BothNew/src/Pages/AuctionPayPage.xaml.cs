@@ -53,7 +53,7 @@ namespace TalkApp2BothNew.Pages
                 _formData = response.FormData;
                 // A successful call can still report that the auction cannot be ordered; the user
                 // is sent back to the auction page with the server message.
-                if (_formData.Status != TsBidMemberOrderFormDataStatusEnum.Success) // 競標標的無法下單
+                if (_formData.Status != TsBidMemberOrderFormData.FormStatus.正常) // 競標標的無法下單
                 {
                     await DisplayAlert(_formData.CustMsg, "", "OK");
                     App.NavigateRootPage(new AuctionPage(_which, _auction, "", AuctionPage.BrowserAction.None, TitleLeftIconEnum.BackIcon), true);
@@ -308,8 +308,8 @@ namespace TalkApp2BothNew.Pages
                 // Credit Card opens the immediate payment flow; every other method goes to the
                 // wait-for-payment flow.
                 App.NavigateRootPage(new AuctionPage(this._which, _auction, response.NewEncryptedOrderID,
-                    paymentMethod == "Credit Card" ? AuctionPage.BrowserAction.WebBidNow :
-                                                  AuctionPage.BrowserAction.PayWait7D_OTC_Convenient_UnionPayCode,
+                    paymentMethod == "Credit Card" ? AuctionPage.BrowserAction.CreditCardAuth :
+                                                  AuctionPage.BrowserAction.OrderDetail,
                     TitleLeftIconEnum.BackIcon),
                     true);
             }

@@ -9,6 +9,7 @@ using TalkApp2BothNew.Services;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {
@@ -345,10 +346,10 @@ namespace TalkApp2BothNew.Pages
                 grid.Children.Add(
                                 new Label { Text = auction.AuctionName, TextColor = Color.FromHex("000000"), FontAttributes = FontAttributes.Bold, FontSize = 14, MaxLines = 2, LineBreakMode = LineBreakMode.TailTruncation, Margin = new Thickness(8, 5, 8, 5) }, 0, 1
                 );
-                // Ongoing auctions show their start date; every other label type shows the end
+                // Unstarted auctions show their start date; every other label type shows the end
                 // date.
                 grid.Children.Add(
-                    new Label { Text = auction.Label.LabelType == TalkApp2BothNew.Enums.AuctionListLabelType.Ongoing ? "起標：" + auction.BgTime.ToString("yyyy/MM/dd") : "結標：" + auction.EndTime.ToString("yyyy/MM/dd"), TextColor = Color.FromHex("a1a1a1"), FontSize = 13, Margin = new Thickness(8, 3, 8, 3) }, 0, 2
+                    new Label { Text = auction.Label.LabelType == TalkApp2BothNew.Enums.TsAuctionLabelType.尚未開始 ? "起標：" + auction.BgTime.ToString("yyyy/MM/dd") : "結標：" + auction.EndTime.ToString("yyyy/MM/dd"), TextColor = Color.FromHex("a1a1a1"), FontSize = 13, Margin = new Thickness(8, 3, 8, 3) }, 0, 2
                 );
                 grid.Children.Add(
                     new Label { Text = "底價︰" + auction.ReservePrice.ToString("#,##0"), TextColor = Color.FromHex("a1a1a1"), FontSize = 13, Margin = new Thickness(8, 21, 8, 3) }, 0, 2

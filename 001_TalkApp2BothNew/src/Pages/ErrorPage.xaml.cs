@@ -5,8 +5,10 @@ using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Models;
 
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {
@@ -69,8 +71,8 @@ namespace TalkApp2BothNew.Pages
             // another page changes them.
             if( Device.RuntimePlatform == Device.iOS )
                 DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(   //依 iOS 的 MainPage1 的主題色設定狀態列
-                    backgroundColor: App.AppTheme.StatusBarBgColor.GetHexString(),
-                    textColor: App.AppTheme.StatusBarTextColor
+                    bgColorRGB: App.AppTheme.StatusBarBgColor.GetHexString(),
+                    flag: App.AppTheme.StatusBarTextColor
                 );
         }
 

@@ -77,7 +77,7 @@ namespace TalkApp2BothNew.Pages
                 {
                     // With no network, the root page is replaced by the error page, so the user
                     // leaves this page instead of staying on it.
-                    App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.NetworkNotConnected), showNavBar: false);
+                    App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.NetworkNotConnected), useNaviPage: false);
                     return;
                 }
 
@@ -111,7 +111,7 @@ namespace TalkApp2BothNew.Pages
             }
             catch (Exception exec)
             {
-                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), showNavBar: false);
+                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), useNaviPage: false);
                 return;
             }
             finally
@@ -133,7 +133,7 @@ namespace TalkApp2BothNew.Pages
             }
             catch (Exception exec)
             {
-                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), showNavBar: false);
+                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), useNaviPage: false);
                 return;
             }
             finally
@@ -153,7 +153,7 @@ namespace TalkApp2BothNew.Pages
             }
             catch (Exception exec)
             {
-                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), showNavBar: false);
+                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), useNaviPage: false);
                 return;
             }
             finally
@@ -173,7 +173,7 @@ namespace TalkApp2BothNew.Pages
             }
             catch (Exception exec)
             {
-                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), showNavBar: false);
+                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), useNaviPage: false);
                 return;
             }
             finally

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using FFImageLoading.Forms;
 using CarouselView.FormsPlugin.Abstractions;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

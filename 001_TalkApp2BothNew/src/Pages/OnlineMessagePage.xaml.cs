@@ -8,6 +8,7 @@ using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Models;
 using TalkApp2BothNew.UserCtrls;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

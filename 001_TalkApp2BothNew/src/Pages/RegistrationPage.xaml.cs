@@ -8,6 +8,7 @@ using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Models;
 using TalkApp2BothNew.Models.Api;
 using TalkApp2BothNew.Services;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {
@@ -46,7 +47,7 @@ namespace TalkApp2BothNew.Pages
             }
 			catch (Exception ex)
 			{
-				App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), animation: false);
+				App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), useNaviPage: false);
 			}
 			finally
 			{
@@ -171,7 +172,7 @@ namespace TalkApp2BothNew.Pages
                 // reported even when offline.
                 if (!App.CheckNetworkAccess())
                 {
-                    App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.NetworkNotConnected), animation: false);
+                    App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.NetworkNotConnected), useNaviPage: false);
                     return;
                 }
 
@@ -202,7 +203,7 @@ namespace TalkApp2BothNew.Pages
             }
             catch (Exception ex)
             {
-                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), animation: false);
+                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.SystemExecption), useNaviPage: false);
             }
             finally
             {

@@ -13,6 +13,7 @@ using Newtonsoft.Json.Linq;
 using TalkApp2BothNew.Models;
 using FFImageLoading;
 using TalkApp2BothNew.Services;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {

@@ -13,6 +13,8 @@ using TalkApp2BothNew.Interfaces;
 
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
+using Device = Xamarin.Forms.Device;
+using Application = Xamarin.Forms.Application;
 
 namespace TalkApp2BothNew.Pages
 {

@@ -5,6 +5,7 @@ using TalkApp2BothNew.UserCtrls;
 using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Interfaces;
 using TalkApp2BothNew.Models;
+using Device = Xamarin.Forms.Device;
 
 namespace TalkApp2BothNew.Pages
 {
