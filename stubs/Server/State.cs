@@ -107,6 +107,7 @@ public class Article
 public class Product
 {
     public string EncryptProdID { get; set; }
+    public int CatID { get; set; }
     public string ProdName { get; set; }
     public int MarketPrice { get; set; }
     public int SalePrice { get; set; }
