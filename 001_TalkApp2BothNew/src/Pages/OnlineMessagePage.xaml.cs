@@ -39,7 +39,7 @@ namespace TalkApp2BothNew.Pages
             _checkLiveStreamTimer = new MyTimer(TimeSpan.FromMinutes(3), async () => {
                 await CheckLiveStream();
             });
-            _checkLiveStreamTimer.Start();
+            _checkLiveStreamTimer.Start(true);
         }
 
         /// <summary>

@@ -45,7 +45,7 @@ namespace TalkApp2BothNew.UserCtrls
                     await CheckLiveStream();
                 }
             );
-               _checkLiveStreamTimer.Start();
+               _checkLiveStreamTimer.Start(true);
         }
 
 
