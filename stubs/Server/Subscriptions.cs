@@ -137,16 +137,16 @@ public sealed class Subscriptions : IArea
         return sub;
     }
 
-    /// <summary>Public articles published after CheckBgTime and by `now` that match the subscription, newest first.</summary>
-    static IEnumerable<Article> Found(State s, ArticleSubscribe sub, DateTime now) =>
-        s.PublicArticles().Where(a => a.PublicTime > sub.CheckBgTime && a.PublicTime <= now && Matches(sub, a));
-
-    /// <summary>Like the article list's filter: each kind of condition given must hold (any of its values); keywords in subject or text.</summary>
-    static bool Matches(ArticleSubscribe sub, Article a) =>
-        (sub.Cats.Count == 0 || sub.Cats.Contains(a.CatID))
-        && (sub.Tags.Count == 0 || sub.Tags.Any(a.Tags.Contains))
-        && (sub.Editors.Count == 0 || sub.Editors.Contains(a.EditorID))
-        && (sub.Keywords.Count == 0 || sub.Keywords.Any(k => (a.ArticleSubj ?? "").Contains(k, StringComparison.OrdinalIgnoreCase) || (a.ArticleText ?? "").Contains(k, StringComparison.OrdinalIgnoreCase)));
+    /// <summary>Public articles published after CheckBgTime and by `now` that match the subscription, by the article list's own filter.</summary>
+    static IEnumerable<Article> Found(State s, ArticleSubscribe sub, DateTime now)
+    {
+        var search = new ArticleSearch
+        {
+            Cats = string.Join(",", sub.Cats), Tags = string.Join(",", sub.Tags), Editors = string.Join(",", sub.Editors),
+            Keyword = string.Join(",", sub.Keywords), PublicTimeBg = sub.CheckBgTime, PublicTimeEnd = now,
+        };
+        return s.PublicArticles().Where(search.Matches);
+    }
 
     static IEnumerable<string> Names(State s, ArticleSubscribe sub) =>
         sub.Cats.Select(id => s.ArticleCats.First(x => x.CatID == id).CatName)
