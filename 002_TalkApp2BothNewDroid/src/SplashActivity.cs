@@ -6,7 +6,6 @@ using Android.Runtime;
 using Android.Views;
 using Android.Widget;
 using TalkApp2BothNew.Droid.Dependencies;
-using TalkApp2BothNew.Event;
 using Plugin.CurrentActivity;
 using Firebase;
 using Android.Graphics;

@@ -8,6 +8,7 @@ using Android.Graphics;
 using Android.Graphics.Drawables;
 using Android.Text;
 using Android.Content.Res;
+[assembly: ExportRenderer(typeof(TalkApp2BothNew.CustomRenderers.CustomEntry), typeof(CustomEntryRenderer))]
 
 namespace TalkApp2BothNew.Droid.CustomRenderers
 {

@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 using static Android.OS.Build;
 using ScrollbarDisabledRenderer = TalkApp2BothNew.Droid.CustomRenderers.ScrollbarDisabledRenderer;
+[assembly: ExportRenderer(typeof(ScrollView), typeof(ScrollbarDisabledRenderer))]
 
 namespace TalkApp2BothNew.Droid.CustomRenderers
 {

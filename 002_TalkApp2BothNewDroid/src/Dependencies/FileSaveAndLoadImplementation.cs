@@ -2,6 +2,7 @@ using Android.Widget;
 using System.IO;
 using System;
 using TalkApp2BothNew.Droid.Dependencies;
+[assembly: Xamarin.Forms.Dependency(typeof(FileSaveAndLoadImplementation))]
 
 namespace TalkApp2BothNew.Droid.Dependencies
 {

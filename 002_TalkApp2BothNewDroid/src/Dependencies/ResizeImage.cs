@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using TalkApp2BothNew.Interfaces;
 using Android.Graphics;
+[assembly: Xamarin.Forms.Dependency(typeof(TalkApp2BothNew.Droid.Dependencies.ResizeImage))]
 
 namespace TalkApp2BothNew.Droid.Dependencies
 {

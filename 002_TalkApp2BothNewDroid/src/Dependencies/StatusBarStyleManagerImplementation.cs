@@ -8,6 +8,7 @@ using TalkApp2BothNew.Enums;
 using TalkApp2BothNew.Interfaces;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+[assembly: Dependency(typeof(StatusBarStyleManagerImplementation))]
 
 namespace TalkApp2BothNew.Droid.Dependencies
 {
