@@ -2,6 +2,7 @@
 // registers the app's renderers and dependencies), FormsAppCompatActivity (LoadApplication shows the
 // app's pages as Android does), ExportRenderer, and the renderer bases the head derives from.
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using Android.Content;
@@ -162,7 +163,7 @@ namespace AndroidStandIn
         static object _subscriber;
 
         /// <summary>Open alerts (AlertArguments) and action sheets (ActionSheetArguments), oldest first.</summary>
-        public static System.Collections.Generic.List<object> Dialogs { get; } = new System.Collections.Generic.List<object>();
+        public static List<object> Dialogs { get; } = new List<object>();
 
         /// <summary>The renderer (or WebView stand-in) created for an element; null when none.</summary>
         public static object GetRenderer(Element element) => _attached.TryGetValue(element, out var r) ? r : null;

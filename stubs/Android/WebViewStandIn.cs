@@ -55,7 +55,7 @@ namespace AndroidStandIn
         public int Status { get; private set; }
         public string Title { get; private set; }
 
-        /// <summary>A new phone's empty cookie store.</summary>
+        /// <summary>A new phone's empty cookie store (AndroidSystem.Reset).</summary>
         internal static void ClearCookies()
         {
             _jar = new CookieContainer();
@@ -75,8 +75,6 @@ namespace AndroidStandIn
 
         async void Load(string url, WebNavigationEvent how)
         {
-            if (_client == null)
-                ClearCookies();
             var controller = (IWebViewController)_view;
             for (int hop = 0; hop < 10; hop++)
             {

@@ -372,18 +372,18 @@ namespace AndroidHost
         /// <summary>The texts inside a tappable element, or its kind when it has none.</summary>
         static string Summary(Element element)
         {
-            var texts = new List<string>();
-            void Collect(Element e)
-            {
-                if (e is VisualElement ve && !ve.IsVisible)
-                    return;
-                if (e is Label l && !string.IsNullOrEmpty(l.Text))
-                    texts.Add(l.Text);
-                foreach (var child in ((IElementController)e).LogicalChildren)
-                    Collect(child);
-            }
-            Collect(element);
-            return texts.Count > 0 ? string.Join(" ", texts.Take(3)) : element.GetType().Name;
+            var texts = Texts(element).Take(3).ToList();
+            return texts.Count > 0 ? string.Join(" ", texts) : element.GetType().Name;
+        }
+
+        /// <summary>The texts of the visible labels in an element, in order.</summary>
+        static IEnumerable<string> Texts(Element element)
+        {
+            if (element is VisualElement visual && !visual.IsVisible)
+                return Enumerable.Empty<string>();
+            if (element is Label label && !string.IsNullOrEmpty(label.Text))
+                return new[] { label.Text };
+            return ((IElementController)element).LogicalChildren.SelectMany(Texts);
         }
 
         void WalkRows(ListView list)
@@ -393,20 +393,9 @@ namespace AndroidHost
                 var cell = list.TemplatedItems[row];
                 if (_appeared.Add(cell))
                     ((IListViewController)list).SendCellAppearing(cell);
-                var texts = new List<string>();
-                void Collect(Element e)
-                {
-                    if (e is VisualElement ve && !ve.IsVisible)
-                        return;
-                    if (e is Label l && !string.IsNullOrEmpty(l.Text))
-                        texts.Add(l.Text);
-                    foreach (var child in ((IElementController)e).LogicalChildren)
-                        Collect(child);
-                }
-                if (cell is ViewCell viewCell)
-                    Collect(viewCell.View);
-                else if (cell is TextCell textCell)
-                    texts.AddRange(new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t)));
+                var texts = cell is ViewCell viewCell ? Texts(viewCell.View)
+                    : cell is TextCell textCell ? new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))
+                    : Enumerable.Empty<string>();
                 Add("row " + string.Join(" | ", texts), (list, row));
             }
         }
