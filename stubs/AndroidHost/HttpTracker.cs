@@ -1,41 +1,32 @@
-// Part of the stand-in phone: counts the app's HTTP requests in flight (all HttpClients report them
-// through the HttpHandlerDiagnosticListener), so the phone knows when the app is idle.
-using System;
-using System.Collections.Generic;
-using System.Diagnostics;
+// Part of the stand-in phone: counts the app's HTTP requests in flight, from their start until their
+// response body has been read or they failed (the runtime's "System.Net.Http" events, which every
+// HttpClient reports), so the phone knows when the app is idle.
+using System.Diagnostics.Tracing;
 using System.Threading;
 
 namespace AndroidHost
 {
-    sealed class HttpTracker : IObserver<DiagnosticListener>, IObserver<KeyValuePair<string, object>>
+    sealed class HttpTracker : EventListener
     {
         static int _pending;
-        static IDisposable _subscription;
+        static HttpTracker _listener;
 
         public static int Pending => Volatile.Read(ref _pending);
 
-        public static void Install() => _subscription ??= DiagnosticListener.AllListeners.Subscribe(new HttpTracker());
+        public static void Install() => _listener ??= new HttpTracker();
 
-        public void OnNext(DiagnosticListener listener)
+        protected override void OnEventSourceCreated(EventSource source)
         {
-            if (listener.Name == "HttpHandlerDiagnosticListener")
-                listener.Subscribe(this);
+            if (source.Name == "System.Net.Http")
+                EnableEvents(source, EventLevel.Informational);
         }
 
-        public void OnNext(KeyValuePair<string, object> e)
+        protected override void OnEventWritten(EventWrittenEventArgs e)
         {
-            if (e.Key == "System.Net.Http.Request")
+            if (e.EventName == "RequestStart")
                 Interlocked.Increment(ref _pending);
-            else if (e.Key == "System.Net.Http.Response")
+            else if (e.EventName == "RequestStop")
                 Interlocked.Decrement(ref _pending);
-        }
-
-        public void OnCompleted()
-        {
-        }
-
-        public void OnError(Exception error)
-        {
         }
     }
 }

@@ -242,12 +242,11 @@ namespace AndroidHost
             throw new ArgumentException("no button " + button);
         }
 
-        /// <summary>A restart of the app's process: its static fields go back to their defaults,
-        /// and App's to the values App gives them (.NET runs a static constructor only once).</summary>
+        /// <summary>A restart of the app's process: App's static state goes back to its defaults
+        /// and the values App gives it (.NET runs a static constructor only once).</summary>
         void FreshProcess()
         {
-            var appTypes = _app.GetTypes().Concat(typeof(TalkApp2BothNew.App).Assembly.GetTypes()).Where(t => !t.ContainsGenericParameters);
-            foreach (var field in appTypes.SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic)))
+            foreach (var field in typeof(TalkApp2BothNew.App).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 if (!field.IsLiteral && !field.IsInitOnly)
                     field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);

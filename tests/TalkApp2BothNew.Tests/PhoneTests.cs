@@ -20,33 +20,12 @@ namespace TalkApp2BothNew.Tests
     /// stand-in phone, with no server: every request is refused.</summary>
     public class PhoneTests
     {
-        static PhoneTests()
-        {
-            Environment.SetEnvironmentVariable("TALKAPP_SERVER", "http://127.0.0.1:9");
-        }
-
-        static string NewHome(string documentsFile = null, string content = null)
-        {
-            string home = Path.Combine(Path.GetTempPath(), "talkapp-phone-" + Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(home, "Documents"));
-            if (documentsFile != null)
-                File.WriteAllText(Path.Combine(home, "Documents", documentsFile), content);
-            return home;
-        }
-
-        static PhoneHost Started(string home)
-        {
-            var phone = new PhoneHost(home);
-            phone.Start();
-            return phone;
-        }
-
         const string Push = "push {{\"NotifyID\":\"5\",\"Title\":\"t\",\"Message\":\"m\",\"ActionNo\":\"{0}\",\"ArgsJsonString\":\"\"}}";
 
         [Fact]
         public void ColdStartWithoutServerShowsApiFailPage()
         {
-            var phone = Started(NewHome());
+            var phone = TestPhone.Started();
 
             Assert.Equal(new[] { "activity SplashActivity", "activity MainActivity", "page MainPage", "page ErrorPage" }, phone.History.Take(4));
             Assert.Contains("無法取得資料", phone.Screen());
@@ -55,7 +34,7 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void PushedMessageBecomesNotificationOnlyWithActionNoAndSettingOn()
         {
-            var phone = Started(NewHome());
+            var phone = TestPhone.Started();
 
             phone.Do(string.Format(Push, 999));
             phone.Do("push {\"NotifyID\":\"6\",\"Title\":\"x\",\"Message\":\"y\"}");
@@ -69,7 +48,7 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void OpenedNotificationLeadsToPageOfItsActionNo()
         {
-            var phone = Started(NewHome());
+            var phone = TestPhone.Started();
 
             Assert.Equal("page MainPage", Opened(phone, 999).First(e => e.StartsWith("page ")));
             Assert.Equal(999, App.notificationPayload.ActionNo);
@@ -88,13 +67,13 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void MemberAndSettingSurviveRestart()
         {
-            string home = NewHome();
-            Started(home);
+            string home = TestPhone.NewHome();
+            TestPhone.Started(home);
             App.SaveMember(new Member { MemberID = "m1", WebMemberInfo = "TalkMember=abc" });
             App.AppSetting.ShowStatusBar = false;
             App.AppSetting.SaveToFile();
 
-            Started(home);
+            TestPhone.Started(home);
 
             Assert.Equal("m1", App.Member?.MemberID);
             Assert.False(App.AppSetting.ShowStatusBar);
@@ -103,7 +82,7 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void StatusBarTakesThemeColour()
         {
-            var phone = Started(NewHome("AppTheme.dat", "{\"StatusBarBgColor\":\"123456\",\"StatusBarTextColor\":0}"));
+            var phone = TestPhone.Started(TestPhone.NewHome("AppTheme.dat", "{\"StatusBarBgColor\":\"123456\",\"StatusBarTextColor\":0}"));
 
             Assert.True(phone.Window.StatusBarColorShown);
             Assert.Equal("#123456", phone.Window.StatusBarColor.ToString());
@@ -112,7 +91,7 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void CustomEditorRendererRunsForOnlineMessageEditor()
         {
-            var phone = Started(NewHome("Member.dat", "{\"MemberID\":\"m1\",\"WebMemberInfo\":\"TalkMember=abc\"}"));
+            var phone = TestPhone.Started(TestPhone.NewHome("Member.dat", "{\"MemberID\":\"m1\",\"WebMemberInfo\":\"TalkMember=abc\"}"));
             Opened(phone, 861);
 
             var page = Assert.IsType<OnlineMessagePage>(phone.CurrentPage);

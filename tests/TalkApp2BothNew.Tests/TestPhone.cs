@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.CompilerServices;
+using AndroidHost;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.Extensions.DependencyInjection;
+
+namespace TalkApp2BothNew.Tests
+{
+    /// <summary>The stand-in phone, and stubs/Server in process on one address for the whole run
+    /// (App reads TALKAPP_SERVER once per process); with no server started, every request is refused.</summary>
+    static class TestPhone
+    {
+        public static readonly string ServerUrl = "http://127.0.0.1:" + FreePort();
+
+        [ModuleInitializer]
+        internal static void PointAppAtServer() => Environment.SetEnvironmentVariable("TALKAPP_SERVER", ServerUrl);
+
+        static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+
+        /// <summary>A new phone folder, optionally holding one of the app's files.</summary>
+        public static string NewHome(string documentsFile = null, string content = null)
+        {
+            string home = Path.Combine(Path.GetTempPath(), "talkapp-phone-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(home, "Documents"));
+            if (documentsFile != null)
+                File.WriteAllText(Path.Combine(home, "Documents", documentsFile), content);
+            return home;
+        }
+
+        public static PhoneHost Started(string home = null)
+        {
+            var phone = new PhoneHost(home ?? NewHome());
+            phone.Start();
+            return phone;
+        }
+
+        /// <summary>Taps the first element whose screen line holds the text.</summary>
+        public static string Tap(this PhoneHost phone, string text)
+        {
+            int n = phone.Find(text);
+            if (n == 0)
+                throw new InvalidOperationException($"no \"{text}\" on the screen:\n{phone.Screen()}");
+            return phone.Do("tap " + n);
+        }
+    }
+
+    /// <summary>A fresh stubs/Server (newly seeded) for one test; xunit disposes it after the test.</summary>
+    public class WithServer : IDisposable
+    {
+        protected readonly WebApplication Server;
+        protected readonly Server.State State;
+
+        public WithServer()
+        {
+            Server = global::Server.StubServer.Create(new[] { "--urls", TestPhone.ServerUrl });
+            Server.StartAsync().GetAwaiter().GetResult();
+            State = Server.Services.GetRequiredService<Server.State>();
+        }
+
+        public void Dispose()
+        {
+            Server.StopAsync().GetAwaiter().GetResult();
+            ((IDisposable)Server).Dispose();
+        }
+    }
+}
