@@ -80,6 +80,13 @@ namespace AndroidStandIn
             return any;
         }
 
+        /// <summary>Timers due within two seconds that have not fired yet (e.g. a close button shown
+        /// after 1.5 s): the phone waits for them as for work the app started.</summary>
+        public int TimersDueSoon => Volatile.Read(ref _timersDueSoon);
+        int _timersDueSoon;
+        internal void TimerArmed(TimeSpan interval) { if (interval <= TimeSpan.FromSeconds(2)) Interlocked.Increment(ref _timersDueSoon); }
+        internal void TimerFired(TimeSpan interval) { if (interval <= TimeSpan.FromSeconds(2)) Interlocked.Decrement(ref _timersDueSoon); }
+
         /// <summary>Waits at most the given time for new work.</summary>
         public void WaitForWork(int milliseconds) => _posted.WaitOne(milliseconds);
     }

@@ -61,10 +61,13 @@ namespace AndroidStandIn
         {
             var loop = MainLoop.Current;
             Timer timer = null;
+            loop.TimerArmed(interval);
             timer = new Timer(_ => loop.Post(__ =>
             {
+                loop.TimerFired(interval);
                 if (callback())
                 {
+                    loop.TimerArmed(interval);
                     timer.Change(interval, Timeout.InfiniteTimeSpan);
                 }
                 else

@@ -185,7 +185,7 @@ namespace AndroidHost
             return answer;
         }
 
-        /// <summary>Idle: no network call pending and the main loop quiet for 150 ms (30 s at most).</summary>
+        /// <summary>Idle: no network call pending, no timer due within 2 s, and the main loop quiet for 150 ms (30 s at most).</summary>
         static void UntilIdle()
         {
             var loop = MainLoop.Current;
@@ -193,7 +193,7 @@ namespace AndroidHost
             var quiet = Stopwatch.StartNew();
             while (all.ElapsedMilliseconds < 30000)
             {
-                if (loop.RunPending() || HttpTracker.Pending > 0)
+                if (loop.RunPending() || HttpTracker.Pending > 0 || loop.TimersDueSoon > 0)
                 {
                     quiet.Restart();
                     loop.WaitForWork(5);

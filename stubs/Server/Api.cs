@@ -93,7 +93,7 @@ public static class Api
         try
         {
             JsonObject answer;
-            lock (s) answer = action(call);
+            lock (s) { answer = action(call); s.Answered.Add(name); }
             var refused = answer["Result"]?.GetValue<bool>() == false ? $" -> refused {answer["ErrCode"]} {answer["CustErrMsg"]}" : "";
             Console.WriteLine($"Api {name} {call.Note}".TrimEnd() + refused);
             return answer;

@@ -5,6 +5,17 @@ using System.Text.Json.Nodes;
 
 namespace Server;
 
+public partial class State
+{
+    /// <summary>When the backend last wrote each cache file, by name (e.g. "HomePage_195.json"): the CreateTime the file holds.
+    /// A file not listed is written as it is asked for (now).</summary>
+    public Dictionary<string, DateTime> CacheWritten { get; } = new();
+    /// <summary>The backend is down (being updated): every request is answered 503.</summary>
+    public bool Unavailable { get; set; }
+
+    public DateTime CacheTime(string file) => CacheWritten.TryGetValue(file, out var t) ? t : DateTime.Now;
+}
+
 public sealed class Core : IArea
 {
     public void Seed(State s, JsonElement root)
@@ -44,8 +55,8 @@ public sealed class Core : IArea
             c.Note = $"{use.Action} device={d.DeviceID} ({d.DevicePlatform} {d.DeviceVersion}, {d.DeviceModel}) app={use.AppVersion} at {use.ActTime:HH:mm:ss} uses={c.S.DeviceUses.Count}";
             return Api.Ok();
         };
-        actions["TalkInfo"] = c => Api.Ok(new { TalkInfo = TalkInfo(c.S, c.Origin) });
-        actions["HomePage"] = c => Api.Ok(new { PageData = HomePage(c.S, c.Origin) });
+        actions["TalkInfo"] = c => Api.Ok(new { TalkInfo = TalkInfo(c.S, c.Origin, DateTime.Now) });
+        actions["HomePage"] = c => Api.Ok(new { PageData = HomePage(c.S, c.Origin, DateTime.Now) });
         actions["DeviceInfoNo"] = c =>
         {
             var d = c.Device;
@@ -79,13 +90,14 @@ public sealed class Core : IArea
 
     public void Map(WebApplication app, State s)
     {
+        app.Use((h, next) => s.Unavailable ? Results.StatusCode(503).ExecuteAsync(h) : next(h));
         var t = s.TalkID;
-        app.MapJson($"/AppCache/TalkInfo_{t}.json", s, h => TalkInfo(s, h.Origin()));
-        app.MapJson($"/AppCache/HomePage_{t}.json", s, h => HomePage(s, h.Origin()));
+        app.MapJson($"/AppCache/TalkInfo_{t}.json", s, h => TalkInfo(s, h.Origin(), s.CacheTime($"TalkInfo_{t}.json")));
+        app.MapJson($"/AppCache/HomePage_{t}.json", s, h => HomePage(s, h.Origin(), s.CacheTime($"HomePage_{t}.json")));
         app.MapJson($"/AppCache/AppOnlySumm_{t}.json", s, h =>
         {
             var n = s.Count("", "");
-            return new { TalkID = t, ArticleCnt = n.AppOnlyArticleCnt, ProdCnt = n.AppOnlyProdCnt, AuctionCnt = n.AppOnlyAuctionCnt, CreateTime = DateTime.Now };
+            return new { TalkID = t, ArticleCnt = n.AppOnlyArticleCnt, ProdCnt = n.AppOnlyProdCnt, AuctionCnt = n.AppOnlyAuctionCnt, CreateTime = s.CacheTime($"AppOnlySumm_{t}.json") };
         });
         app.MapJson($"/AppCache/AppBannerHp_{t}.json", s, h => s.Banners.Where(b => b.EndTime >= DateTime.Now).Select(b => new
         {
@@ -103,7 +115,7 @@ public sealed class Core : IArea
             var theme = (JsonObject)s.Theme.DeepClone();
             theme["TitleIconBase64"] ??= "";
             theme["MenuLogoBase64"] ??= Convert.ToBase64String(Png.Make(96, 96, (string)theme["StatusBarBgColor"]));
-            theme["CreateTime"] = DateTime.Now.ToString("yyyy-MM-ddTHH:mm:ss");
+            theme["CreateTime"] = s.CacheTime($"ThemeV2_{t}.json").ToString("yyyy-MM-ddTHH:mm:ss");
             return theme;
         });
 
@@ -122,7 +134,7 @@ public sealed class Core : IArea
         c.AppOnlyProdCnt += s.Products.Count(p => p.AppOnly);
     }
 
-    static object TalkInfo(State s, string origin) => new
+    static object TalkInfo(State s, string origin, DateTime createTime) => new
     {
         s.MenuHasShopping, s.MenuHasAuction, s.MenuHasCalendar, s.AppOnlyToken,
         s.ArticleCats,
@@ -131,10 +143,10 @@ public sealed class Core : IArea
         ArticleEditors = s.Editors,
         s.ShoppingCats,
         ShoppingMenus = s.ShoppingMenus.Select(m => new { m.MenuName, LinkUrl = origin + m.Path }).ToList(),
-        CreateTime = DateTime.Now,
+        CreateTime = createTime,
     };
 
-    static object HomePage(State s, string origin)
+    static object HomePage(State s, string origin, DateTime createTime)
     {
         var articles = s.PublicArticles().ToList();
         return new
@@ -143,7 +155,7 @@ public sealed class Core : IArea
             ArticleCatalogs = s.ArticleCats.Where(c => c.Lv == 1).OrderBy(c => c.Sort).ThenBy(c => c.CatID)
                 .Select(c => new { c.CatID, c.CatName, Articles = articles.Where(a => a.CatID == c.CatID).Take(s.HomeArticlesPerCat).Select(a => s.ArticleModel(a, origin)).ToList() })
                 .Where(c => c.Articles.Count > 0).ToList(),
-            CreateTime = DateTime.Now,
+            CreateTime = createTime,
         };
     }
 }

@@ -32,6 +32,8 @@ public partial class State
     public List<LiveStream> LiveStreams { get; set; } = new();
     public Dictionary<string, DeviceRec> Devices { get; } = new();
     public List<DeviceUse> DeviceUses { get; } = new();
+    /// <summary>The API actions answered, in order (what the console prints first on each line).</summary>
+    public List<string> Answered { get; } = new();
 
     /// <summary>Articles readers can see now (published, not member-only), newest first.</summary>
     public IEnumerable<Article> PublicArticles() =>
