@@ -123,6 +123,9 @@ namespace AndroidHost
                 case "toggle":
                     var toggle = Item(arg) as Switch ?? throw new ArgumentException("not a switch");
                     return Run(() => toggle.IsToggled = !toggle.IsToggled);
+                case "scroll":
+                    var scroll = Scrollable(CurrentPage) ?? throw new ArgumentException("nothing to scroll");
+                    return Run(() => ToEnd(scroll));
                 case "back":
                     return Run(() => Application.Current.MainPage.SendBackButtonPressed() ? null : "back: not handled, the app would close");
                 case "alert":
@@ -155,6 +158,18 @@ namespace AndroidHost
                 default:
                     return "unknown command: " + name;
             }
+        }
+
+        /// <summary>The first visible scroll view on the page.</summary>
+        static ScrollView Scrollable(Element element) => element is VisualElement v && !v.IsVisible ? null : element as ScrollView
+            ?? ((IElementController)element).LogicalChildren.Select(Scrollable).FirstOrDefault(s => s != null);
+
+        /// <summary>A swipe to the end: the page laid out on the screen, the view scrolled to its content's end.</summary>
+        void ToEnd(ScrollView scroll)
+        {
+            var size = Device.Info.ScaledScreenSize;
+            CurrentPage.Layout(new Rectangle(0, 0, size.Width, size.Height));
+            ((IScrollViewController)scroll).SetScrolledPosition(0, Math.Max(0, scroll.ContentSize.Height - scroll.Height));
         }
 
         object Item(string number)

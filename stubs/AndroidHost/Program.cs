@@ -1,6 +1,6 @@
 // The stand-in phone's console: starts the app and reads one command a line from standard input;
 // the end of input works as quit. The phone's folder is TALKAPP_PHONE or ~/.talkapp-phone.
-//   tap N | type N TEXT | pick N INDEX | toggle N | back | alert BUTTON-TEXT | web URL | push JSON
+//   tap N | type N TEXT | pick N INDEX | toggle N | scroll | back | alert BUTTON-TEXT | web URL | push JSON
 //   notifications | open N | offline | online | photo PATH | pause | resume | screen | quit
 using System;
 using System.IO;
