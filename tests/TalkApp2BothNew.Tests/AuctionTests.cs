@@ -22,8 +22,6 @@ namespace TalkApp2BothNew.Tests
         static PhoneHost Home(bool guest = false)
         {
             var phone = TestPhone.Started(guest ? null : TestPhone.NewHome("Member.dat", Ming));
-            for (int i = 0; i < 40 && phone.Find("CloseCircle.png") == 0; i++)
-                phone.Do("screen");
             phone.Tap("CloseCircle.png");
             return phone;
         }
