@@ -87,6 +87,10 @@ namespace AndroidStandIn
         internal void TimerArmed(TimeSpan interval) { if (interval <= TimeSpan.FromSeconds(2)) Interlocked.Increment(ref _timersDueSoon); }
         internal void TimerFired(TimeSpan interval) { if (interval <= TimeSpan.FromSeconds(2)) Interlocked.Decrement(ref _timersDueSoon); }
 
+        /// <summary>A Forms animation runs (the ticker is on, its frames due every 16 ms): the phone
+        /// waits for it as for work the app started.</summary>
+        public static bool Animating { get; internal set; }
+
         /// <summary>Waits at most the given time for new work.</summary>
         public void WaitForWork(int milliseconds) => _posted.WaitOne(milliseconds);
     }

@@ -89,6 +89,7 @@ namespace AndroidStandIn
 
         protected override void EnableTimer()
         {
+            MainLoop.Animating = true;
             _timer = new Timer(_ => MainLoop.Current.Post(__ => SendSignals(), null), null, 16, 16);
         }
 
@@ -96,6 +97,7 @@ namespace AndroidStandIn
         {
             _timer?.Dispose();
             _timer = null;
+            MainLoop.Animating = false;
         }
     }
 

@@ -200,7 +200,7 @@ namespace AndroidHost
             return answer;
         }
 
-        /// <summary>Idle: no network call pending, no timer due within 2 s, and the main loop quiet for 150 ms (30 s at most).</summary>
+        /// <summary>Idle: no network call pending, no timer due within 2 s, no animation running, and the main loop quiet for 150 ms (30 s at most).</summary>
         static void UntilIdle()
         {
             var loop = MainLoop.Current;
@@ -208,7 +208,7 @@ namespace AndroidHost
             var quiet = Stopwatch.StartNew();
             while (all.ElapsedMilliseconds < 30000)
             {
-                if (loop.RunPending() || HttpTracker.Pending > 0 || loop.TimersDueSoon > 0)
+                if (loop.RunPending() || HttpTracker.Pending > 0 || loop.TimersDueSoon > 0 || MainLoop.Animating)
                 {
                     quiet.Restart();
                     loop.WaitForWork(5);
