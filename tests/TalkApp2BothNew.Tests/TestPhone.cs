@@ -18,6 +18,12 @@ namespace TalkApp2BothNew.Tests
         [ModuleInitializer]
         internal static void PointAppAtServer() => Environment.SetEnvironmentVariable("TALKAPP_SERVER", ServerUrl);
 
+        /// <summary>The test's thread, a pool thread, is the phone's main thread and stays busy: with the pool
+        /// at its minimum, timer callbacks (animation frames, Device.StartTimer) wait for it to grow, and the
+        /// phone takes the app for idle too early.</summary>
+        [ModuleInitializer]
+        internal static void EnoughPoolThreads() => System.Threading.ThreadPool.SetMinThreads(16, 16);
+
         static int FreePort()
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);

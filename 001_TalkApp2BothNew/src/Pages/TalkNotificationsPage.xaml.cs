@@ -160,9 +160,10 @@ namespace TalkApp2BothNew.Pages
 
         /// <summary>
         /// Opens the notification by ActionNo as a notification tap does, but from inside the app.
-        /// The pages that load the notification mark it read, so its row turns to the read colours.
+        /// The pages that load the notification mark it read, so its row turns to the read colours;
+        /// the live stream and online messages load none, so those are marked read here once opened.
         /// </summary>
-        void TalkNotificationListViewItemTapped(object sender, ItemTappedEventArgs e)
+        async void TalkNotificationListViewItemTapped(object sender, ItemTappedEventArgs e)
         {
             try
             {
@@ -174,12 +175,16 @@ namespace TalkApp2BothNew.Pages
                         break;
                     case 301:
                         App.NavigateRootPage(new LiveStreamPage(talkNotification.ArgsJsonString), true);
+                        await ApiService.GetTalkNotification(talkNotification.NotifyKind, talkNotification.NotifyID);
+                        App.RefreshMemberInfo();
                         return;
                     case 701:
                         App.NavigatePushPage(new TalkNotification701Page(talkNotification.NotifyKind, talkNotification.NotifyID, false));
                         break;
                     case 861:
                         App.NavigateRootPage(new OnlineMessagePage(), true);
+                        await ApiService.GetTalkNotification(talkNotification.NotifyKind, talkNotification.NotifyID);
+                        App.RefreshMemberInfo();
                         return;
                     default:
                         App.NavigatePushPage(new TalkNotificationPage(talkNotification.NotifyKind, talkNotification.NotifyID, false));
