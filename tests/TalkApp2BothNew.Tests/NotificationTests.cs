@@ -37,8 +37,6 @@ namespace TalkApp2BothNew.Tests
         {
             if (phone.Find("/Pic/banner") == 0)
                 return;
-            for (int i = 0; i < 60 && phone.Find("CloseCircle.png") == 0; i++)
-                phone.Do("screen");
             phone.Tap("CloseCircle.png");
         }
 
@@ -119,8 +117,6 @@ namespace TalkApp2BothNew.Tests
             Assert.Contains($"browser {Url}/tsindex.aspx?CatID=52", phone.History);
 
             // Marked read a second after the page opened.
-            for (int i = 0; i < 40 && !ReadBy(5003, "M7X2K9"); i++)
-                phone.Do("screen");
             Assert.True(ReadBy(5003, "M7X2K9"));
         }
 
