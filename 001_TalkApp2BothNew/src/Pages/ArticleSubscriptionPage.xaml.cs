@@ -206,6 +206,8 @@ namespace TalkApp2BothNew.Pages
             try
             {
                 await ApiService.SetArticleSubscribeViewed(subscribeID);
+                //更新訂閱清單（已檢視的新文章不再計入）
+                App.RefreshMemberInfo();
             }
             catch (Exception ex)
             {
