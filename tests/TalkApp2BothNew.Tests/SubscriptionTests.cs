@@ -15,13 +15,10 @@ namespace TalkApp2BothNew.Tests
 
         ArticleSubscribe Mings => State.ArticleSubscribes.Single(s => s.SubscribeID == 1);
 
-        /// <summary>Starts the app, closes the home banner once its close button shows (1.5 s after
-        /// the banner; each step waits until the phone is idle), then taps the menu's subscriptions row.</summary>
+        /// <summary>Starts the app, closes the home banner, then taps the menu's subscriptions row.</summary>
         static PhoneHost Subscriptions(string member = Ming)
         {
             var phone = TestPhone.Started(member == null ? null : TestPhone.NewHome("Member.dat", member));
-            for (int i = 0; i < 50 && phone.Find("CloseCircle.png") == 0; i++)
-                phone.Do("screen");
             phone.Tap("CloseCircle.png");
             phone.Tap("{f0c9}");
             phone.Tap("訂閱文章");
