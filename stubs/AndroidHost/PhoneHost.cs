@@ -29,7 +29,7 @@ namespace AndroidHost
         readonly string _home;
         readonly List<(string line, object target)> _items = new List<(string, object)>();
         readonly Dictionary<CarouselViewControl, (object item, View view)> _carouselViews = new Dictionary<CarouselViewControl, (object, View)>();
-        readonly HashSet<Cell> _appeared = new HashSet<Cell>();
+        readonly HashSet<object> _appeared = new HashSet<object>(ReferenceEqualityComparer.Instance);
         Assembly _app;
         int _eventsShown;
         string _browser;
@@ -402,10 +402,14 @@ namespace AndroidHost
 
         void WalkRows(ListView list)
         {
-            for (int row = 0; row < list.TemplatedItems.Count; row++)
+            // Drawn from the rows the list holds when drawing starts: rows that a load started by an appearing
+            // row adds at once (its answer already there) show on the next screen, as they would below it.
+            int rows = list.TemplatedItems.Count;
+            for (int row = 0; row < rows; row++)
             {
                 var cell = list.TemplatedItems[row];
-                if (_appeared.Add(cell))
+                // A recycling list makes new cells for its items, so an item appears once, not a cell.
+                if (_appeared.Add(cell.BindingContext ?? cell))
                     ((IListViewController)list).SendCellAppearing(cell);
                 var texts = cell is ViewCell viewCell ? Texts(viewCell.View)
                     : cell is TextCell textCell ? new[] { textCell.Text, textCell.Detail }.Where(t => !string.IsNullOrEmpty(t))

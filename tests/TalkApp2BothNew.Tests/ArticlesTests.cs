@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using AndroidHost;
-using Newtonsoft.Json;
 using TalkApp2BothNew.Pages;
 using TalkApp2BothNew.UserCtrls;
 using Xamarin.Forms;
@@ -17,31 +16,17 @@ namespace TalkApp2BothNew.Tests
         const string Push = "push {{\"NotifyID\":\"{0}\",\"Title\":\"新文章\",\"Message\":\"快來看\",\"ActionNo\":\"101\",\"ArgsJsonString\":\"\"}}";
 
         /// <summary>The app started (as a member: Member.dat holds the first seeded member) with the home banner closed.</summary>
-        PhoneHost Started(bool member = false, string home = null)
-        {
-            var m = State.Members[0];
-            var phone = TestPhone.Started(home ?? (member ? TestPhone.NewHome("Member.dat", JsonConvert.SerializeObject(new { m.MemberID, m.WebMemberInfo, m.Name })) : null));
-            if (phone.Find("CloseCircle.png") > 0)
-                phone.Tap("CloseCircle.png");
-            return phone;
-        }
+        static PhoneHost Started(bool member = false, string home = null) =>
+            TestPhone.Home(home ?? (member ? TestPhone.NewHome("Member.dat", TestPhone.Ming) : null));
 
         string Token => State.Members[0].WebMemberInfo.Replace("TalkMember=", "");
 
-        /// <summary>Opens the side menu and taps its rows in turn (a section, then a row inside it).</summary>
-        static void Menu(PhoneHost phone, params string[] rows)
-        {
-            phone.Tap("{f0c9}");
-            foreach (var row in rows)
-                phone.Tap(row);
-        }
-
         /// <summary>Taps the first element holding the text below the line that ends with the heading.</summary>
-        static void TapBelow(PhoneHost phone, string heading, string text)
+        static string TapBelow(PhoneHost phone, string heading, string text)
         {
             var lines = phone.Screen().Split('\n');
             var line = lines.Skip(Array.FindIndex(lines, l => l.EndsWith(" " + heading))).First(l => l.Contains(text));
-            phone.Do("tap " + line.Split(' ')[0]);
+            return phone.Do("tap " + line.Split(' ')[0]);
         }
 
         /// <summary>The first cell's text of each list row on a screen.</summary>
@@ -128,7 +113,7 @@ namespace TalkApp2BothNew.Tests
 
             foreach (var (taps, page) in rows)
             {
-                Menu(phone, taps);
+                phone.Menu(taps);
                 Assert.True(page == phone.CurrentPage.GetType(), $"{string.Join(" > ", taps)}: {phone.CurrentPage.GetType().Name}");
             }
             Assert.DoesNotContain("crash", string.Join("\n", phone.History));
@@ -156,9 +141,9 @@ namespace TalkApp2BothNew.Tests
             var phone = Started(member: true);
             var articles = State.AppOnlyArticles().ToList();
 
-            Menu(phone, "{f005} 會員專屬", "會員專屬內容");
+            string screen = phone.Menu("{f005} 會員專屬", "會員專屬內容");
 
-            Assert.Equal(articles.Take(20).Select(a => a.ArticleSubj), Rows(phone.Screen()));
+            Assert.Equal(articles.Take(20).Select(a => a.ArticleSubj), Rows(screen));
             Assert.Equal(articles.Select(a => a.ArticleSubj), Rows(phone.Do("screen")));
             phone.Tap("row " + articles[20].ArticleSubj);
             Assert.Contains(Web($"/App/Article.aspx?ArticleID={articles[20].ArticleID}&", articles[20].ArticleSubj, member: true), phone.Screen());
@@ -169,7 +154,7 @@ namespace TalkApp2BothNew.Tests
         {
             var phone = Started(member: true);
 
-            Menu(phone, "{f005} 會員專屬", "會員專屬商品");
+            phone.Menu("{f005} 會員專屬", "會員專屬商品");
 
             var products = State.AppOnlyProducts().ToList();
             string screen = phone.Screen();
@@ -190,7 +175,7 @@ namespace TalkApp2BothNew.Tests
             var phone = Started(member: true);
             var now = DateTime.Now;
 
-            Menu(phone, "{f005} 會員專屬", "會員專屬競標");
+            phone.Menu("{f005} 會員專屬", "會員專屬競標");
 
             string screen = phone.Screen();
             foreach (var a in State.Auctions.Where(a => a.AppOnly))
@@ -206,7 +191,7 @@ namespace TalkApp2BothNew.Tests
         {
             var phone = Started();
 
-            Menu(phone, "{f073} 行事曆");
+            phone.Menu("{f073} 行事曆");
             string first = Web("/calendar.aspx?", "行事曆");
             Assert.Contains(first, phone.Screen());
             phone.Do("web /calendar.aspx?Month=2020-01");
@@ -223,7 +208,7 @@ namespace TalkApp2BothNew.Tests
             var phone = Started();
             var product = State.Products.First(p => !p.AppOnly);
 
-            Menu(phone, "{f07a} 行動購物");
+            phone.Menu("{f07a} 行動購物");
             string index = Web("/tsindex.aspx?", "行動購物");
             Assert.Contains(index, phone.Screen());
             phone.Do("web /TsProdView.aspx?ProdID=" + product.EncryptProdID);
@@ -239,7 +224,7 @@ namespace TalkApp2BothNew.Tests
         {
             string home = TestPhone.NewHome();
             var phone = Started(home: home);
-            Menu(phone, "{f013} 設定");
+            phone.Menu("{f013} 設定");
             State.Theme["StatusBarBgColor"] = "aa3355";
 
             phone.Tap("更新");
@@ -250,7 +235,7 @@ namespace TalkApp2BothNew.Tests
 
             Assert.Equal("新文章", Assert.Single(phone.Notifications).Title);
             phone = Started(home: home);
-            Menu(phone, "{f013} 設定");
+            phone.Menu("{f013} 設定");
             Assert.Contains("switch off", phone.Screen());
         }
 
@@ -275,9 +260,7 @@ namespace TalkApp2BothNew.Tests
             var articles = State.PublicArticles().Where(a => a.CatID == 12).Select(a => a.ArticleSubj).ToList();
             Assert.True(articles.Count > 20 && articles.Count < 40);
 
-            TapBelow(phone, "旅遊美食", "看更多");
-
-            Assert.Equal(articles.Take(20), Rows(phone.Screen()));
+            Assert.Equal(articles.Take(20), Rows(TapBelow(phone, "旅遊美食", "看更多")));
             Assert.Equal(articles, Rows(phone.Do("screen")));
             Assert.Equal(articles, Rows(phone.Do("screen")));
 
@@ -318,7 +301,7 @@ namespace TalkApp2BothNew.Tests
             State.Auctions.RemoveAll(a => a.AppOnly);
             var phone = Started();
 
-            Menu(phone, "{f005} 會員專屬");
+            phone.Menu("{f005} 會員專屬");
 
             string screen = phone.Screen();
             foreach (var hidden in new[] { "行動購物", "購物分類", "行事曆", "會員專屬內容", "會員專屬競標", "會員登出", "{f07a} 購物" })
@@ -338,7 +321,7 @@ namespace TalkApp2BothNew.Tests
             foreach (bool member in new[] { false, true })
             {
                 var phone = Started(member);
-                Menu(phone, "{f03a} 購物分類", "tap 居家生活");
+                phone.Menu("{f03a} 購物分類", "tap 居家生活");
 
                 Assert.Contains(Web("/tsindex.aspx?CatID=51&", "居家生活", member), phone.Screen());
                 var cookies = Find<WebView>(phone.CurrentPage).Cookies.GetCookies(new Uri(TestPhone.ServerUrl + "/tsindex.aspx"));

@@ -15,24 +15,11 @@ namespace TalkApp2BothNew.Tests
     /// follows, the pay form and orders, against stubs/Server's seeded auctions.</summary>
     public class AuctionTests : WithServer
     {
-        /// <summary>王小明 (M7X2K9) as the app keeps a signed-in member.</summary>
-        const string Ming = "{\"MemberID\":\"M7X2K9\",\"WebMemberInfo\":\"TalkMember=9f3c2a71e5b84d06a1c7\"}";
-
         /// <summary>The app started (signed in as 王小明 unless a guest), its home banner closed.</summary>
-        static PhoneHost Home(bool guest = false)
-        {
-            var phone = TestPhone.Started(guest ? null : TestPhone.NewHome("Member.dat", Ming));
-            phone.Tap("CloseCircle.png");
-            return phone;
-        }
+        static PhoneHost Home(bool guest = false) => TestPhone.Home(guest ? null : TestPhone.NewHome("Member.dat", TestPhone.Ming));
 
         /// <summary>Side menu → 線上競標 → the row.</summary>
-        static void Menu(PhoneHost phone, string row)
-        {
-            phone.Tap("{f0c9}");
-            phone.Tap("線上競標");
-            phone.Tap("tap " + row);
-        }
+        static void Menu(PhoneHost phone, string row) => phone.Menu("線上競標", "tap " + row);
 
         /// <summary>The open alert's title (and message), answered.</summary>
         static string Answered(PhoneHost phone)

@@ -25,27 +25,10 @@ namespace TalkApp2BothNew.Tests
         }
 
         /// <summary>The app started on a phone where the member is signed in, the home banner closed.</summary>
-        PhoneHost Home(string memberID = "M7X2K9")
-        {
-            var phone = TestPhone.Started(TestPhone.NewHome("Member.dat", MemberJson(memberID)));
-            CloseBanner(phone);
-            return phone;
-        }
-
-        /// <summary>The banner covers the home page at the first start of the hour; its close button shows 1.5 s later.</summary>
-        static void CloseBanner(PhoneHost phone)
-        {
-            if (phone.Find("/Pic/banner") == 0)
-                return;
-            phone.Tap("CloseCircle.png");
-        }
+        PhoneHost Home(string memberID = "M7X2K9") => TestPhone.Home(TestPhone.NewHome("Member.dat", MemberJson(memberID)));
 
         /// <summary>Opens the side menu and taps its row.</summary>
-        static string Menu(PhoneHost phone, string row)
-        {
-            phone.Tap("{f0c9}");
-            return phone.Tap("} " + row);
-        }
+        static string Menu(PhoneHost phone, string row) => phone.Menu("} " + row);
 
         static List<string> RowTitles(string screen) => screen.Split('\n')
             .Where(l => l.Contains(" row ")).Select(l => l.Split(" | ")[1]).ToList();
@@ -247,8 +230,7 @@ namespace TalkApp2BothNew.Tests
         public void ReadStateIsKeptPerMemberAndPerDevice()
         {
             string home = TestPhone.NewHome();
-            var phone = TestPhone.Started(home);
-            CloseBanner(phone);
+            var phone = TestPhone.Home(home);
             Menu(phone, "滔客訊息");
             Assert.True(Unread(phone, "週末直播特賣會開跑"));
             Assert.DoesNotContain("今日訂閱新文章", RowTitles(phone.Screen()));
@@ -260,8 +242,7 @@ namespace TalkApp2BothNew.Tests
             try
             {
                 DevicePlugins.Phone.DeviceId = "phone-another";
-                phone = TestPhone.Started();
-                CloseBanner(phone);
+                phone = TestPhone.Home();
                 Menu(phone, "滔客訊息");
                 Assert.True(Unread(phone, "本週精選好文"));
             }

@@ -11,7 +11,6 @@ namespace TalkApp2BothNew.Tests
     /// <summary>The app's start, home, menu and counters against stubs/Server.</summary>
     public class StartTests : WithServer
     {
-        const string Ming = "{\"MemberID\":\"M7X2K9\",\"WebMemberInfo\":\"TalkMember=9f3c2a71e5b84d06a1c7\"}";
 
         [Fact]
         public void ColdStartShowsHomeFromServersArticles()
@@ -63,7 +62,8 @@ namespace TalkApp2BothNew.Tests
             first.Reads["D:" + Phone.DeviceId] = DateTime.Now;
             var counts = State.Count("", Phone.DeviceId);
 
-            var phone = OpenMenu(TestPhone.Started());
+            var phone = TestPhone.Home();
+            phone.Menu();
 
             Assert.Equal((counts.TalkMsgNotReadCnt, counts.AuctionableAuctionCnt), (App.MemberInfo.TalkMsgNotReadCnt, App.MemberInfo.AuctionableAuctionCnt));
             Assert.Contains("DeviceInfoNo", State.Answered);
@@ -75,7 +75,8 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void SideMenuShowsSectionsCategoriesAndRunningLiveStream()
         {
-            var phone = OpenMenu(TestPhone.Started());
+            var phone = TestPhone.Home();
+            phone.Menu();
             phone.Tap("文章分類");
             phone.Tap("購物分類");
 
@@ -89,7 +90,7 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void TokenRefreshRegistersDevice()
         {
-            TestPhone.Started(TestPhone.NewHome("Member.dat", Ming));
+            TestPhone.Started(TestPhone.NewHome("Member.dat", TestPhone.Ming));
 
             var device = State.Devices[Phone.DeviceId];
             Assert.Equal((Firebase.Iid.FirebaseInstanceId.Instance.Token, "M7X2K9"), (device.PnsHandle, device.MemberID));
@@ -115,7 +116,7 @@ namespace TalkApp2BothNew.Tests
         [Fact]
         public void RefusedCallLeavesCountersUnset()
         {
-            TestPhone.Started(TestPhone.NewHome("Member.dat", Ming.Replace("M7X2K9", "GONE01")));
+            TestPhone.Started(TestPhone.NewHome("Member.dat", TestPhone.Ming.Replace("M7X2K9", "GONE01")));
 
             Assert.Contains("MemberInfoNo", State.Answered);
             Assert.Equal((0, 0, false), (App.MemberInfo.TalkMsgNotReadCnt, App.MemberInfo.AuctionableAuctionCnt, App.MemberInfo.MyBiddingAuctionVisible));
@@ -159,7 +160,8 @@ namespace TalkApp2BothNew.Tests
             Assert.DoesNotContain("HomePage", State.Answered);
 
             State.CacheWritten["TalkInfo_195.json"] = State.CacheWritten["HomePage_195.json"] = DateTime.Now.AddHours(-3).AddMinutes(-1);
-            var phone = OpenMenu(TestPhone.Started(home));
+            var phone = TestPhone.Home(home);
+            phone.Menu();
             int talkInfoCalls = State.Answered.Count(a => a == "TalkInfo");
             Assert.True(talkInfoCalls > 0);
             Assert.Equal(1, State.Answered.Count(a => a == "HomePage"));
@@ -169,15 +171,6 @@ namespace TalkApp2BothNew.Tests
             phone.Tap("首頁");
             Assert.Equal(talkInfoCalls, State.Answered.Count(a => a == "TalkInfo"));
             Assert.Equal(2, State.Answered.Count(a => a == "HomePage"));
-        }
-
-        /// <summary>Closes the banner if it shows, then taps the hamburger.</summary>
-        static PhoneHost OpenMenu(PhoneHost phone)
-        {
-            if (phone.Find("CloseCircle.png") > 0)
-                phone.Tap("CloseCircle.png");
-            phone.Tap("{f0c9}");
-            return phone;
         }
     }
 }

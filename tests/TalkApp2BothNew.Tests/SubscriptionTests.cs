@@ -11,22 +11,21 @@ namespace TalkApp2BothNew.Tests
     /// signed in as the seeded member 王小明 (subscription 1 理財與省錢: tags 理財/投資/省錢).</summary>
     public class SubscriptionTests : WithServer
     {
-        const string Ming = "{\"MemberID\":\"M7X2K9\",\"WebMemberInfo\":\"TalkMember=9f3c2a71e5b84d06a1c7\"}";
 
         ArticleSubscribe Mings => State.ArticleSubscribes.Single(s => s.SubscribeID == 1);
 
         /// <summary>Starts the app, closes the home banner, then taps the menu's subscriptions row.</summary>
-        static PhoneHost Subscriptions(string member = Ming)
+        static PhoneHost Subscriptions(string member = TestPhone.Ming)
         {
-            var phone = TestPhone.Started(member == null ? null : TestPhone.NewHome("Member.dat", member));
-            phone.Tap("CloseCircle.png");
-            phone.Tap("{f0c9}");
-            phone.Tap("訂閱文章");
+            var phone = TestPhone.Home(member == null ? null : TestPhone.NewHome("Member.dat", member));
+            phone.Menu("訂閱文章");
             return phone;
         }
 
-        static string[] Rows(PhoneHost phone) =>
-            phone.Screen().Split('\n').Where(l => l.Contains(" row ")).Select(l => l.Substring(l.IndexOf(" row ") + 5)).ToArray();
+        static string[] Rows(PhoneHost phone) => Rows(phone.Screen());
+
+        static string[] Rows(string screen) =>
+            screen.Split('\n').Where(l => l.Contains(" row ")).Select(l => l.Substring(l.IndexOf(" row ") + 5)).ToArray();
 
         // One a job.
 
@@ -168,8 +167,8 @@ namespace TalkApp2BothNew.Tests
             for (int i = 1; i <= 24; i++)
                 State.ArticleSubscribes.Add(new ArticleSubscribe { SubscribeID = 100 + i, MemberID = "M7X2K9", SubscribeTitle = "訂閱" + i, SubscribeDesc = "理財", Tags = { "T1" }, CreateTime = State.At(i), CheckBgTime = State.At(i) });
 
-            var phone = Subscriptions();
-            Assert.Equal(20, Rows(phone).Length);
+            var phone = TestPhone.Home(TestPhone.NewHome("Member.dat", TestPhone.Ming));
+            Assert.Equal(20, Rows(phone.Menu("訂閱文章")).Length);
 
             phone.Do("screen");
             phone.Do("screen");

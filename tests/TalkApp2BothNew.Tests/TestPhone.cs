@@ -50,6 +50,27 @@ namespace TalkApp2BothNew.Tests
             return phone;
         }
 
+        /// <summary>王小明 (M7X2K9), a seeded member, as the app keeps a signed-in member in Member.dat.</summary>
+        public const string Ming = "{\"MemberID\":\"M7X2K9\",\"WebMemberInfo\":\"TalkMember=9f3c2a71e5b84d06a1c7\",\"Name\":\"王小明\"}";
+
+        /// <summary>The app started with its home banner closed (the banner shows at most once an hour).</summary>
+        public static PhoneHost Home(string home = null)
+        {
+            var phone = Started(home);
+            if (phone.Find("CloseCircle.png") > 0)
+                phone.Tap("CloseCircle.png");
+            return phone;
+        }
+
+        /// <summary>Opens the side menu and taps its rows in turn (a section, then a row inside it).</summary>
+        public static string Menu(this PhoneHost phone, params string[] rows)
+        {
+            string screen = phone.Tap("{f0c9}");
+            foreach (var row in rows)
+                screen = phone.Tap(row);
+            return screen;
+        }
+
         /// <summary>Taps the first element whose screen line holds the text.</summary>
         public static string Tap(this PhoneHost phone, string text)
         {
