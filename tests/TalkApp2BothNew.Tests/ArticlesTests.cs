@@ -254,6 +254,17 @@ namespace TalkApp2BothNew.Tests
         }
 
         [Fact]
+        public void OfflineShoppingTabStaysOnTheErrorPage()
+        {
+            var phone = Started();
+
+            phone.Do("offline");
+            Assert.Contains("無法連上網路", phone.Tap("{f07a} 購物"));
+            Assert.IsType<ErrorPage>(phone.CurrentPage);
+            Assert.Contains("無法連上網路", phone.Screen());
+        }
+
+        [Fact]
         public void ArticleListLoadsNextPageAtTheEndOnlyWhileMoreAndShowsEmptyText()
         {
             var phone = Started();

@@ -31,9 +31,9 @@ namespace TalkApp2BothNew.Pages
             //ネットワーク接続状態のチェック
             if (!App.CheckNetworkAccess())
             {
-                App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.NetworkNotConnected, null, null), false);
-                // Leaves the page without a source, title or icon choice, since the root page has
-                // already been replaced by the error page.
+                Device.BeginInvokeOnMainThread(() => App.NavigateRootPage(new ErrorPage(ErrorPageKindEnum.NetworkNotConnected, null, null), false));
+                // Leaves the page without a source, title or icon choice: the error page replaces
+                // the root page after the caller has shown this one.
                 return;
             }
 
