@@ -164,12 +164,16 @@ namespace AndroidHost
         static ScrollView Scrollable(Element element) => element is VisualElement v && !v.IsVisible ? null : element as ScrollView
             ?? ((IElementController)element).LogicalChildren.Select(Scrollable).FirstOrDefault(s => s != null);
 
-        /// <summary>A swipe to the end: the page laid out on the screen, the view scrolled to its content's end.</summary>
+        /// <summary>A swipe to the end: the page laid out on the screen, the view scrolled to its content's end
+        /// (from just above it when it is there already, as a person pulls back to swipe again).</summary>
         void ToEnd(ScrollView scroll)
         {
             var size = Device.Info.ScaledScreenSize;
             CurrentPage.Layout(new Rectangle(0, 0, size.Width, size.Height));
-            ((IScrollViewController)scroll).SetScrolledPosition(0, Math.Max(0, scroll.ContentSize.Height - scroll.Height));
+            double end = Math.Max(0, scroll.ContentSize.Height - scroll.Height);
+            if (scroll.ScrollY == end && end > 0)
+                ((IScrollViewController)scroll).SetScrolledPosition(0, end - 1);
+            ((IScrollViewController)scroll).SetScrolledPosition(0, end);
         }
 
         object Item(string number)

@@ -12,7 +12,7 @@ namespace Plugin.Media.Abstractions
         public int CompressionQuality { get; set; } = 100;
     }
 
-    public class MediaFile
+    public class MediaFile : System.IDisposable
     {
         public MediaFile(string path)
         {
@@ -22,6 +22,8 @@ namespace Plugin.Media.Abstractions
         public string Path { get; }
 
         public Stream GetStream() => File.OpenRead(Path);
+
+        public void Dispose() { }
     }
 
     public interface IMedia

@@ -154,12 +154,16 @@ namespace TalkApp2BothNew.Tests
         {
             var phone = Started(member: true);
 
+            State.Products.AddRange(Enumerable.Range(1, 20).Select(i => new Server.Product { EncryptProdID = "P9" + i, ProdName = "加購品" + i, SalePrice = i, MarketPrice = i, AppOnly = true }));
             phone.Menu("{f005} 會員專屬", "會員專屬商品");
 
             var products = State.AppOnlyProducts().ToList();
             string screen = phone.Screen();
             Assert.Contains(products[19].ProdName, screen);
             Assert.DoesNotContain(products[20].ProdName, screen);
+            screen = phone.SwipeTwiceAtTheEnd();
+            Assert.Contains(products[39].ProdName, screen);
+            Assert.DoesNotContain(products[40].ProdName, screen);
             screen = phone.Do("scroll");
             foreach (var p in products)
                 Assert.Contains($"tap {p.ProdName} ${p.SalePrice:#,##0} ${p.MarketPrice:#,##0}", screen);

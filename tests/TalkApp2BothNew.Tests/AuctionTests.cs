@@ -75,7 +75,12 @@ namespace TalkApp2BothNew.Tests
             Assert.Equal(10, rows.Count);
             Assert.All(rows, r => Assert.Equal(new[] { 0, 2 }, r.Children.Select(Grid.GetColumn)));
 
+            phone.Do("offline");
             phone.Do("scroll");
+            Assert.Equal(20, Cards(phone).Count);
+            phone.Do("online");
+            phone.SwipeTwiceAtTheEnd();
+            Assert.Equal(2, State.Answered.Count(a => a == "GetTsDisplayAuctions"));
             phone.Do("scroll");
             var cards = Cards(phone);
             var open = State.Auctions.Where(a => !a.AppOnly && !a.Frozen && a.BgTime <= DateTime.Now && DateTime.Now < a.EndTime).ToList();
@@ -85,6 +90,12 @@ namespace TalkApp2BothNew.Tests
             phone.Tap("復古黃銅桌燈");
             Assert.IsType<AuctionPage>(phone.CurrentPage);
             Assert.Contains("TsAuctionView.aspx?AuctionID=501&", phone.Screen());
+
+            phone.Do("back");
+            System.Threading.Tasks.Task.Run(() => Server.StopAsync()).GetAwaiter().GetResult();
+            Menu(phone, "所有競標");
+            Assert.IsType<AuctionsPage>(phone.CurrentPage);
+            Assert.Contains("沒有符合的資料", phone.Screen());
         }
 
         [Fact]
@@ -312,6 +323,10 @@ namespace TalkApp2BothNew.Tests
             Assert.Empty(State.AuctionOrders);
 
             phone.Do($"type {addr} 台北市中正區重慶南路一段 1 號");
+            phone.Do($"pick {phone.Find("picker : 二聯式")} 1");
+            phone.Tap("確認結帳");
+            Assert.Equal("三聯式發票請輸入發票抬頭！", Answered(phone));
+            phone.Do($"pick {phone.Find("picker : 二聯式")} 0");
             phone.Do($"pick {phone.Find("picker : 信用卡")} 1");
             phone.Tap("確認結帳");
             var order = Assert.Single(State.AuctionOrders);

@@ -86,6 +86,7 @@ namespace TalkApp2BothNew.Tests
 
             Assert.True(phone.Window.StatusBarColorShown);
             Assert.Equal("#123456", phone.Window.StatusBarColor.ToString());
+            Assert.False(phone.Window.LightStatusBar);
         }
 
         [Fact]

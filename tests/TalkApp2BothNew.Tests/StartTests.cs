@@ -51,7 +51,7 @@ namespace TalkApp2BothNew.Tests
             var phone = TestPhone.Started(home);
 
             Assert.Equal(("#FF123456", "#FFABCDEF"), (App.AppTheme.StatusBarBgColor.ToHex(), App.AppTheme.TitleBarBgColor.ToHex()));
-            Assert.Contains("status bar #123456 dark", phone.Screen());
+            Assert.Contains("status bar #123456 light", phone.Screen());
             Assert.Contains("\"StatusBarBgColor\":\"123456\"", File.ReadAllText(Path.Combine(home, "Documents", "AppTheme.dat")));
         }
 

@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using AndroidHost;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
+using Xamarin.Forms;
 
 namespace TalkApp2BothNew.Tests
 {
@@ -69,6 +70,15 @@ namespace TalkApp2BothNew.Tests
             foreach (var row in rows)
                 screen = phone.Tap(row);
             return screen;
+        }
+
+        /// <summary>A swipe that meets the end of the page's list twice before the page the first asks for arrives.</summary>
+        public static string SwipeTwiceAtTheEnd(this PhoneHost phone)
+        {
+            var scroll = (IScrollViewController)phone.CurrentPage.FindByName<ScrollView>("pageScrollView");
+            scroll.SetScrolledPosition(0, 100000);
+            scroll.SetScrolledPosition(0, 100001);
+            return phone.Do("screen");
         }
 
         /// <summary>Taps the first element whose screen line holds the text.</summary>

@@ -27,6 +27,8 @@ namespace TalkApp2BothNew.Pages
         /// </summary>
         private Boolean navigateFirst = true;
         private Boolean _hasMore = false;
+        // True while the next page is being fetched, so the last row appearing again waits for it.
+        private Boolean _loading = false;
         /// <summary>
         /// One-based page number that goes into the cache file name. Refresh resets it to 1 and
         /// scrolling to the end adds one.
@@ -171,7 +173,7 @@ namespace TalkApp2BothNew.Pages
             {
                 // The next page is fetched only when the last loaded row appears and the server
                 // said more pages exist.
-                if (_hasMore == true)
+                if (_hasMore == true && _loading == false)
                 {
                     //滑到最後一個項目時
                     if (e.ItemIndex == _viewModel.Articles.Count - 1)
@@ -179,9 +181,11 @@ namespace TalkApp2BothNew.Pages
                         procUserCtrl.IsVisible = true;
 
                         //抓取更多資料
+                        _loading = true;
                         _page++;
 
                         await BringPageData();
+                        _loading = false;
                     }
                 }
             }

@@ -20,6 +20,8 @@ namespace TalkApp2BothNew.Pages {
     public partial class AppOnlyTsAuctionsPage : ContentPage {
         private bool _hasMore;
         private bool _pageHasData = false;
+        // True while a scroll's page fetch is awaited, so further scroll events wait for it.
+        private bool _loading = false;
 
         private bool navigateFirst = true;
         private int _page = 1;
@@ -35,21 +37,24 @@ namespace TalkApp2BothNew.Pages {
             // : pageScrollView 滑到底下
             pageScrollView.Scrolled += async (sender, e) => {
                 var scrollView = (ScrollView)sender;
-                if (_hasMore) {
+                if (_hasMore && !_loading) {
                     // The scroll has reached the end when the visible height plus the scroll
                     // offset covers the whole content height. A page is requested only while the
                     // last response reported HasMore.
                     if (scrollView.ContentSize.Height <= scrollView.Height + e.ScrollY) {
                         try {
+                            _loading = true;
                             procUserCtrl.IsVisible = true;
                             // The page number goes up before the fetch, and each page number has
-                            // its own cache file name. Every Scrolled event that meets the
-                            // condition while _hasMore is still true fetches a further page.
+                            // its own cache file name. A Scrolled event that meets the condition
+                            // once this fetch has ended and _hasMore is still true fetches a
+                            // further page.
                             _page++;
                             await this.BringPageData();
                         } catch (Exception) {
                             return;
                         } finally {
+                            _loading = false;
                             procUserCtrl.IsVisible = false;
                         }
                     }

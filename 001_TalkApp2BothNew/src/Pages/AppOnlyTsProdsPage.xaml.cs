@@ -17,6 +17,8 @@ namespace TalkApp2BothNew.Pages
     {
         bool _hasMore = false;
         bool _pageHasData = false;
+        // True while a scroll's page load is awaited, so further scroll events wait for it.
+        bool _loading = false;
         int _page = 1;
         /// <summary>
         /// The side margin is one twenty-fifth of the screen width, e.g. 15 on a 375-wide screen.
@@ -32,7 +34,7 @@ namespace TalkApp2BothNew.Pages
 
                 // More pages are requested only while the last response reported HasMore, so the
                 // first page must load before scrolling can fetch anything.
-                if (this._hasMore == true)
+                if (this._hasMore == true && this._loading == false)
                 {
                     // The bottom has been reached once the content height is no larger than the
                     // visible height plus the scroll offset. For example, with 2000 of content in
@@ -41,6 +43,7 @@ namespace TalkApp2BothNew.Pages
                     {
                         try
                         {
+                            this._loading = true;
                             procUserCtrl.IsVisible = true;
                             // The page number moves forward before the fetch, so a failed fetch
                             // still leaves it advanced and the next scroll asks for the page
@@ -54,6 +57,7 @@ namespace TalkApp2BothNew.Pages
                         }
                         finally
                         {
+                            this._loading = false;
                             procUserCtrl.IsVisible = false;
                         }
                     }

@@ -103,9 +103,11 @@ namespace TalkApp2BothNew.Pages {
         private void BringFormArticleCatalogs(ObservableCollection<ArticleCatalog> articleCats)
         {
             // Builds the category chip row. Child 0 is always "全部", and the submit loop skips
-            // index 0 for that reason.
+            // index 0 for that reason. The row is emptied first, so a later appearance builds it
+            // anew.
             try
             {
+                ArticleCatStackLayout.Children.Clear();
                 #region 動態產生 --全部--
 
                 // The "全部" chip starts selected and gets no toggle handlers from CreateTagGrid.
@@ -167,6 +169,7 @@ namespace TalkApp2BothNew.Pages {
             // row.
             try
             {
+                ArticleTagStackLayout.Children.Clear();
                 #region 動態產生 --全部--
 
                 var tagAll = CreateTagGrid("全部", true, false, null);
@@ -222,6 +225,7 @@ namespace TalkApp2BothNew.Pages {
             // category row, with Pseudonym as the chip text.
             try
             {
+                ArticleEditorStackLayout.Children.Clear();
                 #region 動態產生 --全部--
 
                 var tagAll = CreateTagGrid("全部", true, false, null);

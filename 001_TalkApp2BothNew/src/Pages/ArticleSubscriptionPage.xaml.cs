@@ -115,7 +115,9 @@ namespace TalkApp2BothNew.Pages
 
                             var btn1 = new Button()
                             {
-                                WidthRequest = grid.Width * 6 / 10,
+                                // The grid is not laid out yet; its width is the screen's less
+                                // its margins.
+                                WidthRequest = (App.displayScreenWidth - 40) * 6 / 10,
                                 HeightRequest = 36,
                                 HorizontalOptions = LayoutOptions.Center,
                                 VerticalOptions = LayoutOptions.Center,

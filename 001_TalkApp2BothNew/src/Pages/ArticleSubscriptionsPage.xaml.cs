@@ -24,6 +24,8 @@ namespace TalkApp2BothNew.Pages
         private int page = 1;
         private int pageSize = 20;
         private bool hasMore = true;
+        // True while the next page is being fetched, so the last row appearing again waits for it.
+        private bool loading = false;
 
         public int BgItem
         {
@@ -114,11 +116,13 @@ namespace TalkApp2BothNew.Pages
                 page = 1;
                 //取得文章訂閱列表
                 var result = await ApiService.GetArticleSubscriptions(BgItem, EndItem);
-                // Unlike the first load, an empty result here leaves the no-data view hidden.
+                // As on the first load, an empty result shows the no-data view.
                 if (result != null)
                 {
                     viewModel.ArticleSubscriptions = result.ArticleSubscribes;
                     hasMore = result.HasMore;
+                    ArticleSubscriptionsScrollView.IsVisible = result.ArticleSubscribes.Count > 0;
+                    NoDataStackLayout.IsVisible = result.ArticleSubscribes.Count == 0;
                 }
             }
             catch (Exception ex)
@@ -140,11 +144,12 @@ namespace TalkApp2BothNew.Pages
                 // Loads the next page only once the last loaded row scrolls into view and the
                 // server reported more; each load advances page and so shifts BgItem/EndItem by
                 // pageSize.
-                if (hasMore && e.ItemIndex == viewModel.ArticleSubscriptions.Count - 1)
+                if (hasMore && !loading && e.ItemIndex == viewModel.ArticleSubscriptions.Count - 1)
                 {
+                    loading = true;
                     procUserCtrl.IsVisible = true;
-                    // Page is incremented before the call, so a thrown request leaves it advanced;
-                    // the next load asks for the page after.
+                    // Page is incremented before the call; a failed request gives it back, so the
+                    // next load asks for the same page again.
                     page++;
                     //取得會員文章訂閱
                     var result = await ApiService.GetArticleSubscriptions(BgItem, EndItem);
@@ -156,6 +161,11 @@ namespace TalkApp2BothNew.Pages
                         }
                         hasMore = result.HasMore;
                     }
+                    else
+                    {
+                        page--;
+                    }
+                    loading = false;
                 }
             }
             catch (Exception ex)

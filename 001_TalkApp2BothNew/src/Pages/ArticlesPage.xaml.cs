@@ -17,6 +17,8 @@ namespace TalkApp2BothNew.Pages
         private ArticlesViewModel _viewModel;
         private Boolean navigateFirst = true;
         private Boolean _hasMore = false;
+        // True while the next page is being fetched, so the last row appearing again waits for it.
+        private Boolean _loading = false;
         private int _page = 1;
         private int _pageSize = 20;
 
@@ -187,10 +189,12 @@ namespace TalkApp2BothNew.Pages
             try
             {
                 //滑到最後一個項目時，抓取更多資料
-                if (_hasMore && e.ItemIndex == _viewModel.Articles.Count - 1)
+                if (_hasMore && !_loading && e.ItemIndex == _viewModel.Articles.Count - 1)
                 {
+                    _loading = true;
                     _page++;
                     await BringPageData();
+                    _loading = false;
                 }
             }
             catch (Exception)

@@ -157,8 +157,8 @@ namespace TalkApp2BothNew.Pages
 
 
                 TsAuctionMyInfo myInfo = null;
-                // Without a member this falls back to the device clock. It only matters when
-                // myInfo is set, which requires a member.
+                // Without a member this falls back to the device clock. It decides the bid tip
+                // and whether the bid buttons show.
                 DateTime serverTime = DateTime.Now;
                 TsMemberBidInfoApiResponse response;
                 if (App.Member != null)
@@ -196,7 +196,7 @@ namespace TalkApp2BothNew.Pages
 
 
                 // 出價
-                if (auctionDetail.BgTime < DateTime.Now && auctionDetail.EndTime > DateTime.Now)
+                if (auctionDetail.BgTime < serverTime && auctionDetail.EndTime > serverTime)
                 {
                     bidGrid.IsVisible = true;
                     if (myInfo != null && myInfo.LastBidPrice != null)

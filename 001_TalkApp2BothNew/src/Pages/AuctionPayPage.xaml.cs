@@ -73,7 +73,7 @@ namespace TalkApp2BothNew.Pages
 
                 reservePriceLabel.Text = "底標價 $" + _formData.ReservePrice.ToString("#,##0");
                 freightLabel.Text = "運費 $" + _formData.Freight.ToString("#,##0");
-                noteTipLabel.Text = "請在 $" + _formData.PayEndTime.ToString("yyyy/MM/dd HH:mm") + " 前完成付款";
+                noteTipLabel.Text = "請在 " + _formData.PayEndTime.ToString("yyyy/MM/dd HH:mm") + " 前完成付款";
 
                 // 設定欄位文字大小
                 reservePriceLabel.FontSize = rowHeight / 8;
@@ -249,13 +249,13 @@ namespace TalkApp2BothNew.Pages
                     (p => p.PaymentMethodName == paymentMethodPicker.SelectedItem.ToString());
                 string paymentMethod = selected_paymentMethod.PaymentMethod;
 
-                // Text is null on an Entry never typed into and never filled with a default, so
-                // Trim would throw and the generic error page is shown instead of a field message.
-                string buyerName = buyerNameEntry.Text.Trim();
+                // Text is null on an Entry never typed into and never filled with a default; it is
+                // sent as "", so the server answers with that field's message.
+                string buyerName = buyerNameEntry.Text?.Trim() ?? "";
                 string buyerSex = buyerSexPicker.SelectedItem.ToString() == "先生" ? "M" : "F";
 
-                string buyerPhone = buyerPhoneEntry.Text.Trim();
-                string buyerEMail = buyerEMailEntry.Text.Trim();
+                string buyerPhone = buyerPhoneEntry.Text?.Trim() ?? "";
+                string buyerEMail = buyerEMailEntry.Text?.Trim() ?? "";
 
                 // The zip code is looked up from the city and district pickers, not parsed from
                 // the typed address. First throws if no entry matches.
@@ -266,8 +266,8 @@ namespace TalkApp2BothNew.Pages
                 int invoiceKind = invoiceKindPicker.SelectedItem.ToString() == "二聯式" ? 2 : 3;
                 // Title and VAT number are sent only for the three-part invoice; the two-part
                 // invoice always sends empty strings.
-                string invoiceTitle = invoiceKind == 3 ? invoiceTitleEntry.Text.Trim() : "";
-                string invoiceVatNumber = invoiceKind == 3 ? invoiceVatNumberEntry.Text.Trim() : "";
+                string invoiceTitle = invoiceKind == 3 ? invoiceTitleEntry.Text?.Trim() ?? "" : "";
+                string invoiceVatNumber = invoiceKind == 3 ? invoiceVatNumberEntry.Text?.Trim() ?? "" : "";
 
                 if (RegexUtilities.IsValidEmail(buyerEMail) == false)
                 {

@@ -39,6 +39,7 @@ namespace TalkApp2BothNew.Pages
                     DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(
                         App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
 
+                orderByPicker.Items.Clear();
                 orderByPicker.Items.Add("熱標商品");
                 orderByPicker.Items.Add("底價，低到高");
                 orderByPicker.Items.Add("底價，高到低");

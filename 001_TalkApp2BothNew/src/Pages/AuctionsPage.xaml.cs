@@ -28,6 +28,10 @@ namespace TalkApp2BothNew.Pages
         private int _pageSize = 20;
         private bool _hasMore = true;
         /// <summary>
+        /// True while a scroll's page request is awaited, so further scroll events wait for it.
+        /// </summary>
+        private bool _loading = false;
+        /// <summary>
         /// While false, the next row gets a full margin on all sides; after the first row, rows
         /// only get side and bottom margins, so there is no doubled gap between rows.
         /// </summary>
@@ -94,7 +98,7 @@ namespace TalkApp2BothNew.Pages
             pageScrollView.Scrolled += async (sender, e) =>
             {
                 var sv = (ScrollView)sender;
-                if (_hasMore)
+                if (_hasMore && !_loading)
                 {
                     // The next page is requested once the bottom edge of the viewport reaches the
                     // content height, i.e. scrolled to the end. It fires only while the last
@@ -103,6 +107,7 @@ namespace TalkApp2BothNew.Pages
                     {
                         try
                         {
+                            _loading = true;
                             procUserCtrl.IsVisible = true;
 
                             // The page number goes up before the request, so the first scroll
@@ -123,6 +128,13 @@ namespace TalkApp2BothNew.Pages
                                     apiResult = await ApiService.GetTsDisplayAuctions(_keyword, _orderBy, _pageSize, _page, _viewingTime);
                                     break;
                             }
+                            // A failed request gives its page number back, so the next scroll
+                            // asks for the same page again.
+                            if (apiResult == null || !apiResult.Result)
+                            {
+                                _page--;
+                                return;
+                            }
                             // Once this is false, scrolling no longer triggers requests for this
                             // page instance.
                             _hasMore = apiResult.HasMore;
@@ -134,6 +146,7 @@ namespace TalkApp2BothNew.Pages
                         }
                         finally
                         {
+                            _loading = false;
                             procUserCtrl.IsVisible = false;
                         }
                     }
@@ -194,9 +207,10 @@ namespace TalkApp2BothNew.Pages
 
                     // The placeholder stays inside the list layout; it is shown when the call
                     // failed or returned nothing, and hidden otherwise.
-                    noDataStackLayout.IsVisible = !apiResult.Result || apiResult.Auctions == null || apiResult.Auctions.Count == 0;
-                    _hasMore = apiResult.HasMore;
-                    BringAuction(apiResult.Auctions);
+                    noDataStackLayout.IsVisible = apiResult == null || !apiResult.Result || apiResult.Auctions == null || apiResult.Auctions.Count == 0;
+                    _hasMore = apiResult != null && apiResult.HasMore;
+                    if (!noDataStackLayout.IsVisible)
+                        BringAuction(apiResult.Auctions);
                 }
             }
             catch (Exception ex)
@@ -258,7 +272,8 @@ namespace TalkApp2BothNew.Pages
 
         /// <summary>
         /// Builds one card. Row 0 is a square image of auctionWidth, row 1 the name (up to two
-        /// lines), row 2 the detail lines. Any exception gives null instead of a card.
+        /// lines), row 2 the detail lines. Any exception gives an empty cell instead of a card, so
+        /// the other cards still show.
         /// </summary>
         private Grid CreateAuctionGrid(TsAuctionListModel auction, double auctionWidth)
         {
@@ -367,7 +382,7 @@ namespace TalkApp2BothNew.Pages
             }
             catch (Exception ex)
             {
-                return null;
+                return new Grid();
             }
         }
 

@@ -32,8 +32,9 @@ namespace TalkApp2BothNew.Pages
             // is shown.
             Uri url = new Uri(App.talkUri + "/calendar.aspx?" + App.GetWebViewAppAndMemberQueryString());
 
-            webView.Source = new UrlWebViewSource() { Url = url.ToString() };
+            // The cookies go first, so the load that the source starts sends them.
             webView.Cookies = App.GetWebViewAppAndMemberCookie(url);
+            webView.Source = new UrlWebViewSource() { Url = url.ToString() };
         }
 
         //  ---------------------------------

@@ -41,7 +41,6 @@ namespace TalkApp2BothNew.Pages
                 _loginID = response.LoginID;
 
                 Uri talkMemberSiteUri = new Uri($"{App.talkMemberSiteUrl}Login.aspx?AppLoginID={_loginID}", UriKind.RelativeOrAbsolute);
-                Browser.Source = new UrlWebViewSource { Url = talkMemberSiteUri.ToString() };
                 //萬一沒跳轉時 無法判斷 所以Cookie
                 System.Net.CookieContainer cookieContainer = new System.Net.CookieContainer();
                 // The same login ticket is also sent as a host-wide cookie on path "/" for one
@@ -56,6 +55,7 @@ namespace TalkApp2BothNew.Pages
                 };
                 cookieContainer.Add(talkMemberSiteUri, cookie);
                 Browser.Cookies = cookieContainer;
+                Browser.Source = new UrlWebViewSource { Url = talkMemberSiteUri.ToString() };
 
             }
             catch (Exception)

@@ -144,8 +144,9 @@ namespace TalkApp2BothNew.Pages
                                                        DateTime.Now.ToString("yyyyMMddHHmmss")
                                                        );
 
-                // OnAppearing runs on every return to the page, so this handler is added again
-                // each time and the script below can fire more than once per navigation.
+                // OnAppearing runs on every return to the page, so the handler is removed before it
+                // is added and the script below fires once per navigation.
+                Browser.Navigated -= Browser_Navigated;
                 Browser.Navigated += Browser_Navigated;
 
                 // The unread count is cleared as soon as the conversation is shown, before the web
@@ -206,8 +207,13 @@ namespace TalkApp2BothNew.Pages
                 // The whole file is read into memory at its stream length, then shrunk by
                 // LimitResize to at most 1920 before Base64 encoding, which grows the payload by
                 // about a third, e.g. 900 KB becomes about 1.2 MB.
-                byte[] picBytes = new byte[file.GetStream().Length];
-                file.GetStream().Read(picBytes, 0, picBytes.Length);
+                byte[] picBytes;
+                using (file)
+                using (var stream = file.GetStream())
+                {
+                    picBytes = new byte[stream.Length];
+                    stream.Read(picBytes, 0, picBytes.Length);
+                }
 
                 picBytes = DependencyService.Get<IResizeImage>().LimitResize(picBytes, 1920);
 
@@ -222,11 +228,12 @@ namespace TalkApp2BothNew.Pages
                     MsgPicExt = "jpg"
                 };
                 // The result of SendMessage is ignored, so a rejected picture gives no feedback;
-                // errors are swallowed by the empty catch.
+                // an error is shown in an alert.
                 await SendMessage(createData);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("發生錯誤", ex.Message, "OK");
             }
             finally
             {
@@ -252,8 +259,13 @@ namespace TalkApp2BothNew.Pages
 
                 procUserCtrl.IsVisible = true;
 
-                byte[] picBytes = new byte[file.GetStream().Length];
-                file.GetStream().Read(picBytes, 0, picBytes.Length);
+                byte[] picBytes;
+                using (file)
+                using (var stream = file.GetStream())
+                {
+                    picBytes = new byte[stream.Length];
+                    stream.Read(picBytes, 0, picBytes.Length);
+                }
 
                 picBytes = DependencyService.Get<IResizeImage>().LimitResize(picBytes, 1920);
 
@@ -268,8 +280,9 @@ namespace TalkApp2BothNew.Pages
                 };
                 await SendMessage(createData);
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                await DisplayAlert("發生錯誤", ex.Message, "OK");
             }
             finally
             {

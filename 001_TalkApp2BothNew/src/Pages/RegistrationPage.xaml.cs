@@ -35,13 +35,16 @@ namespace TalkApp2BothNew.Pages
 					DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
 				}
 
-                // Each city is added once, in the order it first appears in zipList. Each call to
-                // OnAppearing appends the list again without clearing it.
+                // Each city is added once, in the order it first appears in zipList, on the first
+                // appearance only.
                 var zipGrouped = ZipHelper.zipList.GroupBy(x => x.City)
                                                   .Select(x => new { CityName = x.Key }).ToList();
-                foreach (var id in zipGrouped)
+                if (CityPicker.Items.Count == 0)
                 {
-                    CityPicker.Items.Add(id.CityName);
+                    foreach (var id in zipGrouped)
+                    {
+                        CityPicker.Items.Add(id.CityName);
+                    }
                 }
 
             }

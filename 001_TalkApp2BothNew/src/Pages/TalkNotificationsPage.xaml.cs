@@ -19,6 +19,8 @@ namespace TalkApp2BothNew.Pages
         private int page = 1;
         private int pageSize = 20;
         private bool hasMore = true;
+        // True while the next page is being fetched, so the last row appearing again waits for it.
+        private bool loading = false;
 
         public int BgItem
         {
@@ -122,8 +124,9 @@ namespace TalkApp2BothNew.Pages
             try
             {
                 //滑到最後一個項目時，抓取下一頁
-                if (hasMore && e.ItemIndex == talkNotifications.Count - 1)
+                if (hasMore && !loading && e.ItemIndex == talkNotifications.Count - 1)
                 {
+                    loading = true;
                     procUserCtrl.IsVisible = true;
                     page++;
                     var result = await ApiService.SearchTalkNotification(BgItem, EndItem);
@@ -135,6 +138,12 @@ namespace TalkApp2BothNew.Pages
                         }
                         hasMore = result.HasMore;
                     }
+                    else
+                    {
+                        // A failed request gives its page back, so the next load asks for it again.
+                        page--;
+                    }
+                    loading = false;
                 }
             }
             catch (Exception)

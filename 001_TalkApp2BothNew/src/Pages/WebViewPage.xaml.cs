@@ -41,10 +41,10 @@ namespace TalkApp2BothNew.Pages
             var webViewUrl = new Uri(url + (url.IndexOf("?") >= 0 ? "&" : "?") + App.GetWebViewAppAndMemberQueryString());
             // Appends with "&" when the address already has a query and "?" otherwise. For
             // example, "a?x=1" becomes "a?x=1&" followed by the app and member query.
-            webView.Source = new UrlWebViewSource { Url = webViewUrl.ToString() };
             // Builds the cookies from the same Uri as the source, so they match the host being
-            // loaded.
+            // loaded; they are set first, so the load that the source starts sends them.
             webView.Cookies = App.GetWebViewAppAndMemberCookie(webViewUrl);
+            webView.Source = new UrlWebViewSource { Url = webViewUrl.ToString() };
 
             //タイトル設定
             titleLabel.Text = title;

@@ -15,14 +15,14 @@ namespace TalkApp2BothNew.Droid.CustomRenderers
         protected override void OnElementChanged(VisualElementChangedEventArgs e)
         {
             base.OnElementChanged(e);
-            // Subscribes only on the first attach; a null Element ends here.
-            if (e.OldElement != null || Element == null)
-            {
-                return;
-            }
             if (e.OldElement != null )
             {
                 e.OldElement.PropertyChanged -= OnElementPropertyChanged;
+            }
+            // The old element is let go first; a null Element ends here.
+            if (Element == null)
+            {
+                return;
             }
 
             e.NewElement.PropertyChanged += new PropertyChangedEventHandler(OnElementPropertyChanged);

@@ -23,13 +23,14 @@ namespace TalkApp2BothNew.Droid.Dependencies
                 var currentWindow = GetCurrentWindow();
                 // ParseColor accepts forms like "#RRGGBB" and throws for strings it cannot parse.
                 currentWindow.SetStatusBarColor(Android.Graphics.Color.ParseColor(bgColorRGB));
+                // A light status bar (API 23 on) draws dark text and icons.
                 if ((int)Build.VERSION.SdkInt >= 23 && flag == StatusBarTextEnum.Dark)
                 {
-                    currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.Visible;
+                    currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
                 }
                 else
                 {
-                    currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
+                    currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.Visible;
                 }
             }
         }
