@@ -12,7 +12,7 @@ namespace TalkApp2BothNew.Helpers
         /// <summary>
         /// 小寫英文、數字組合，6 ~ 15 碼
         /// </summary>
-        public static bool IsValidPasswrod(string password)
+        public static bool IsValidPassword(string password)
         {
             return !string.IsNullOrEmpty(password) && Regex.IsMatch(password, "^[a-z0-9]{6,15}$");
         }

@@ -41,8 +41,8 @@ namespace TalkApp2BothNew.Models
 
         public void SaveToFile()
         {
-            string appSetting = JsonConvert.SerializeObject(this);
-            DependencyService.Get<IFileSaveAndLoad>().SaveFile(appSettingFileName, appSetting);
+            string appSettingJSON = JsonConvert.SerializeObject(this);
+            DependencyService.Get<IFileSaveAndLoad>().SaveFile(appSettingFileName, appSettingJSON);
         }
     }
 }

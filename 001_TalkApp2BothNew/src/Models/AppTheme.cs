@@ -310,28 +310,28 @@ namespace TalkApp2BothNew.Models
 
                 // Only types listed in the switch are set; ImageSource, bool and other property
                 // types in the JSON are ignored.
-                PropertyInfo[] fields = GetType().GetProperties();
-                foreach (PropertyInfo field in fields)
+                PropertyInfo[] properties = GetType().GetProperties();
+                foreach (PropertyInfo property in properties)
                 {
-                    JToken token = setJObj[field.Name];
+                    JToken token = setJObj[property.Name];
                     if (token != null)
                     {
-                        switch (field.PropertyType.FullName)
+                        switch (property.PropertyType.FullName)
                         {
                             case "System.String":
-                                field.SetValue(this, token.ToString());
+                                property.SetValue(this, token.ToString());
                                 break;
                             case "Xamarin.Forms.Color":
                                 // Colours are expected without a leading '#', for example "fc6c6c"
                                 // becomes "#fc6c6c".
-                                field.SetValue(this, Color.FromHex("#" + token.ToString()));
+                                property.SetValue(this, Color.FromHex("#" + token.ToString()));
                                 break;
                             case "System.DateTime":
-                                field.SetValue(this, (DateTime)token);
+                                property.SetValue(this, (DateTime)token);
                                 break;
                             case "TalkApp2BothNew.Enums.StatusBarTextEnum":
                                 // The enum comes across as its integer value.
-                                field.SetValue(this, (StatusBarTextEnum)Convert.ToInt32(token));
+                                property.SetValue(this, (StatusBarTextEnum)Convert.ToInt32(token));
                                 break;
                             default:
                                 break;

@@ -123,13 +123,13 @@ namespace TalkApp2BothNew.Pages
                 }
 
                 //預設一次載入兩個一行
-                var apps = await ApiService.GetCacheObj<AppOnlyTsProdPage>($"{App.cacheFileUri}AppOnlyTsProds_{App.talkID}_{this._page}.json");
+                var prodPage = await ApiService.GetCacheObj<AppOnlyTsProdPage>($"{App.cacheFileUri}AppOnlyTsProds_{App.talkID}_{this._page}.json");
 
-                BringProds(apps.Prods);
+                BringProds(prodPage.Prods);
 
                 // This is set only after the products are added, and an exception leaves the
                 // previous value in place.
-                this._hasMore = apps.HasMore;
+                this._hasMore = prodPage.HasMore;
             }
             catch (Exception)
             {
@@ -209,14 +209,14 @@ namespace TalkApp2BothNew.Pages
                 prodGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(prodWidth) });
                 prodGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(48) });
                 prodGrid.RowDefinitions.Add(new RowDefinition() { Height = new GridLength(36) });
-                BoxView bv = new BoxView { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, Color = Xamarin.Forms.Color.FromHex("ededef") };
-                prodGrid.Children.Add(bv, 0, 0);
-                Grid.SetRowSpan(bv, 3);
+                BoxView bgBox = new BoxView { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, Color = Xamarin.Forms.Color.FromHex("ededef") };
+                prodGrid.Children.Add(bgBox, 0, 0);
+                Grid.SetRowSpan(bgBox, 3);
                 // The white box is inset by 1 over the grey one, which leaves a one-unit grey
                 // border around the cell.
-                BoxView bv1 = new BoxView { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, Color = Xamarin.Forms.Color.FromHex("ffffff"), Margin = new Thickness(1) };
-                prodGrid.Children.Add(bv1, 0, 0);
-                Grid.SetRowSpan(bv1, 3);
+                BoxView whiteBox = new BoxView { HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Fill, Color = Xamarin.Forms.Color.FromHex("ffffff"), Margin = new Thickness(1) };
+                prodGrid.Children.Add(whiteBox, 0, 0);
+                Grid.SetRowSpan(whiteBox, 3);
 
 
                 prodGrid.Children.Add(new FFImageLoading.Forms.CachedImage()
@@ -239,14 +239,14 @@ namespace TalkApp2BothNew.Pages
                     LineBreakMode = LineBreakMode.TailTruncation,
                     Margin = new Thickness(8, 5, 8, 5)
                 }, 0, 1);
-                StackLayout sp = new StackLayout
+                StackLayout priceStackLayout = new StackLayout
                 {
                     Orientation = StackOrientation.Horizontal,
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Fill,
                     Spacing = 0
                 };
-                sp.Children.Add(new Label
+                priceStackLayout.Children.Add(new Label
                 {
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.Center,
@@ -257,7 +257,7 @@ namespace TalkApp2BothNew.Pages
                     Margin = new Thickness(8, 0, 0, 3)
 
                 });
-                sp.Children.Add(new Label
+                priceStackLayout.Children.Add(new Label
                 {
                     HorizontalOptions = LayoutOptions.Start,
                     VerticalOptions = LayoutOptions.Center,
@@ -267,7 +267,7 @@ namespace TalkApp2BothNew.Pages
                     TextDecorations = TextDecorations.Strikethrough,
                     Margin = new Thickness(3, 0, 0, 3)
                 });
-                prodGrid.Children.Add(sp, 0, 2);
+                prodGrid.Children.Add(priceStackLayout, 0, 2);
                 return prodGrid;
             }
             catch (Exception)

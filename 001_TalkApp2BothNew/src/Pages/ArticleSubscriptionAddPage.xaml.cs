@@ -12,13 +12,13 @@ namespace TalkApp2BothNew.Pages {
     using Device = Xamarin.Forms.Device;
     
     
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
-    public partial class ArticleSubscriptionAddPage : global::Xamarin.Forms.ContentPage {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class ArticleSubscriptionAddPage : ContentPage {
 
-        private Xamarin.Forms.Color tagColor = Xamarin.Forms.Color.FromHex("000000");
-        private Xamarin.Forms.Color tagSelectedColor = Xamarin.Forms.Color.FromHex("ffffff");
-        private Xamarin.Forms.Color tagBgColor = Xamarin.Forms.Color.FromHex("ededef");
-        private Xamarin.Forms.Color tagBgSelectedColor = Xamarin.Forms.Color.FromHex("ef886b");
+        private Color tagColor = Color.FromHex("000000");
+        private Color tagSelectedColor = Color.FromHex("ffffff");
+        private Color tagBgColor = Color.FromHex("ededef");
+        private Color tagBgSelectedColor = Color.FromHex("ef886b");
         public ArticleSubscriptionAddPage() {
             InitializeComponent();
         }
@@ -138,9 +138,6 @@ namespace TalkApp2BothNew.Pages {
                 };
                 tagAll.GestureRecognizers.Add(tagAllTapRecognizer);
 
-                var tagAllLabel = (Label)tagAll.Children.Where(x => x.GetType().Name == "Label").FirstOrDefault();
-                var tagAllBoxView = (BoxView)tagAll.Children.Where(x => x.GetType().Name == "BoxView").FirstOrDefault();
-
                 #endregion
 
                 #region 動態產生分類
@@ -196,9 +193,6 @@ namespace TalkApp2BothNew.Pages {
                 };
                 tagAll.GestureRecognizers.Add(tagAllTapRecognizer);
 
-                var tagAllLabel = (Label)tagAll.Children.Where(x => x.GetType().Name == "Label").FirstOrDefault();
-                var tagAllBoxView = (BoxView)tagAll.Children.Where(x => x.GetType().Name == "BoxView").FirstOrDefault();
-
                 #endregion
 
                 #region 動態產生標籤
@@ -252,9 +246,6 @@ namespace TalkApp2BothNew.Pages {
                 };
                 tagAll.GestureRecognizers.Add(tagAllTapRecognizer);
 
-                var tagAllLabel = (Label)tagAll.Children.Where(x => x.GetType().Name == "Label").FirstOrDefault();
-                var tagAllBoxView = (BoxView)tagAll.Children.Where(x => x.GetType().Name == "BoxView").FirstOrDefault();
-
                 #endregion
 
                 #region 動態產生編輯
@@ -283,7 +274,7 @@ namespace TalkApp2BothNew.Pages {
         {
             try
             {
-                var tagAll = new Grid
+                var tagGrid = new Grid
                 {
                     RowSpacing = 0,
                     ColumnSpacing = 0,
@@ -291,9 +282,9 @@ namespace TalkApp2BothNew.Pages {
                 };
                 // The row is 38 high and the 26-high box is centred in it, which leaves vertical
                 // space around each chip.
-                tagAll.RowDefinitions.Add(new RowDefinition { Height = 38 });
+                tagGrid.RowDefinitions.Add(new RowDefinition { Height = 38 });
 
-                var tagAllBoxView = new BoxView
+                var tagBoxView = new BoxView
                 {
                     HorizontalOptions = LayoutOptions.Fill,
                     VerticalOptions = LayoutOptions.Center,
@@ -305,8 +296,8 @@ namespace TalkApp2BothNew.Pages {
                 // handler whether it hits the padding or the text.
                 if (buildTap)
                 {
-                    var tagAllBoxViewTapRecognizer = new TapGestureRecognizer();
-                    tagAllBoxViewTapRecognizer.Tapped += (s, e) =>
+                    var tagBoxViewTapRecognizer = new TapGestureRecognizer();
+                    tagBoxViewTapRecognizer.Tapped += (s, e) =>
                     {
                         var tagSelectedBoxView = (BoxView)s;
                         var tagSelectedLabel = (Label)((Grid)tagSelectedBoxView.Parent).Children.Where(x => x.GetType().Name == "Label").FirstOrDefault();
@@ -332,13 +323,13 @@ namespace TalkApp2BothNew.Pages {
                             tagSelectedBoxView.BackgroundColor = tagBgColor;
                         }
                     };
-                    tagAllBoxView.GestureRecognizers.Add(tagAllBoxViewTapRecognizer);
+                    tagBoxView.GestureRecognizers.Add(tagBoxViewTapRecognizer);
                 }
 
                 // The BoxView is added before the Label so the Label draws above it.
-                tagAll.Children.Add(tagAllBoxView);
+                tagGrid.Children.Add(tagBoxView);
 
-                var tagAllLabel = new Label
+                var tagLabel = new Label
                 {
                     HorizontalOptions = LayoutOptions.Center,
                     VerticalOptions = LayoutOptions.Center,
@@ -347,21 +338,21 @@ namespace TalkApp2BothNew.Pages {
                     FontSize = 13,
                     Margin = new Thickness(15, 0, 15, 0)
                 };
-                tagAll.Children.Add(tagAllLabel);
+                tagGrid.Children.Add(tagLabel);
 
                 if (buildTap)
                 {
-                    var tagAllTapRecognizer = new TapGestureRecognizer();
-                    tagAllTapRecognizer.Tapped += (s, e) =>
+                    var tagLabelTapRecognizer = new TapGestureRecognizer();
+                    tagLabelTapRecognizer.Tapped += (s, e) =>
                     {
                         // The sender is the Label itself, and its sibling BoxView is found through
                         // the parent Grid.
-                        var tagAllSelectedTapRecognizerLabel = (Label)s;
-                        var tagAllSelectedTapRecognizerBoxView = (BoxView)((Grid)tagAllSelectedTapRecognizerLabel.Parent).Children.Where(x => x.GetType().Name == "BoxView").FirstOrDefault();
-                        if (tagAllSelectedTapRecognizerLabel.TextColor == tagColor)
+                        var tagSelectedLabel = (Label)s;
+                        var tagSelectedBoxView = (BoxView)((Grid)tagSelectedLabel.Parent).Children.Where(x => x.GetType().Name == "BoxView").FirstOrDefault();
+                        if (tagSelectedLabel.TextColor == tagColor)
                         {
-                            tagAllSelectedTapRecognizerLabel.TextColor = tagSelectedColor;
-                            tagAllSelectedTapRecognizerBoxView.BackgroundColor = tagBgSelectedColor;
+                            tagSelectedLabel.TextColor = tagSelectedColor;
+                            tagSelectedBoxView.BackgroundColor = tagBgSelectedColor;
 
                             var allTagLabel = (Label)allTagGrid.Children.Where(x => x.GetType().Name == "Label").FirstOrDefault();
                             var allTagBoxView = (BoxView)allTagGrid.Children.Where(x => x.GetType().Name == "BoxView").FirstOrDefault();
@@ -371,11 +362,11 @@ namespace TalkApp2BothNew.Pages {
                         }
                         else
                         {
-                            tagAllSelectedTapRecognizerLabel.TextColor = tagColor;
-                            tagAllSelectedTapRecognizerBoxView.BackgroundColor = tagBgColor;
+                            tagSelectedLabel.TextColor = tagColor;
+                            tagSelectedBoxView.BackgroundColor = tagBgColor;
                         }
                     };
-                    tagAllLabel.GestureRecognizers.Add(tagAllTapRecognizer);
+                    tagLabel.GestureRecognizers.Add(tagLabelTapRecognizer);
                 }
 
                 // Sets the starting colours. The submit loops compare against tagSelectedColor, so
@@ -383,16 +374,16 @@ namespace TalkApp2BothNew.Pages {
                 // another.
                 if (isSelected)
                 {
-                    tagAllLabel.TextColor = tagSelectedColor;
-                    tagAllBoxView.BackgroundColor = tagBgSelectedColor;
+                    tagLabel.TextColor = tagSelectedColor;
+                    tagBoxView.BackgroundColor = tagBgSelectedColor;
                 }
                 else
                 {
-                    tagAllLabel.TextColor = tagColor;
-                    tagAllBoxView.BackgroundColor = tagBgColor;
+                    tagLabel.TextColor = tagColor;
+                    tagBoxView.BackgroundColor = tagBgColor;
                 }
 
-                return tagAll;
+                return tagGrid;
             }
             catch
             {

@@ -58,14 +58,13 @@ namespace TalkApp2BothNew.Pages
 
 
                     //修正iOS狀態列文字和背景顏色
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         DependencyService.Get<Interfaces.IStatusBarStyleManager>()
                             .SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
                     }
 
-                    var a1 = ApiService.GetArticleSubscription(subscribeID);
-                    ArticleSubscription articleSub = await a1;
+                    ArticleSubscription articleSub = await ApiService.GetArticleSubscription(subscribeID);
 
 
                     // A null result is treated as an API failure, so nothing below runs against a
@@ -113,7 +112,7 @@ namespace TalkApp2BothNew.Pages
                             PageStackLayout.Children.Add(grid);
                             grid.RowDefinitions.Add(new RowDefinition { Height = 64 });
 
-                            var btn1 = new Button()
+                            var seeMoreButton = new Button()
                             {
                                 // The grid is not laid out yet; its width is the screen's less
                                 // its margins.
@@ -128,8 +127,8 @@ namespace TalkApp2BothNew.Pages
                                 FontSize = 13
                             };
 
-                            grid.Children.Add(btn1, 0, 0);
-                            btn1.Clicked += (s, e) =>
+                            grid.Children.Add(seeMoreButton, 0, 0);
+                            seeMoreButton.Clicked += (s, e) =>
                             {
                                 // The filter values of this subscription are passed so the
                                 // articles page can query beyond the rows shown here. The lambda
@@ -228,10 +227,10 @@ namespace TalkApp2BothNew.Pages
             try
             {
                 // Starts at -1 so the first increment makes the index 0 for the first article.
-                int ia = -1;
+                int index = -1;
                 foreach (var article in findArticles)
                 {
-                    ia++;
+                    index++;
 
                     var grid = new Grid()
                     {
@@ -245,21 +244,21 @@ namespace TalkApp2BothNew.Pages
                     // cards have a 1-pixel top gap as a divider, and the last card has a bottom of
                     // 20. For example, with 3 cards the tops are 20, 1, 1 and only the third has a
                     // bottom of 20.
-                    if (ia == 0 && ia != (findArticles.Count - 1))
+                    if (index == 0 && index != (findArticles.Count - 1))
                     {
                         grid.Margin = new Thickness(20, 20, 20, 0);
                     }
-                    else if (ia == 0 && ia == (findArticles.Count - 1))
+                    else if (index == 0 && index == (findArticles.Count - 1))
                     {
                         // A single card gets 20 on every side, even when the see-more button
                         // follows.
                         grid.Margin = new Thickness(20, 20, 20, 20);
                     }
-                    else if (ia > 0 && ia != (findArticles.Count - 1))
+                    else if (index > 0 && index != (findArticles.Count - 1))
                     {
                         grid.Margin = new Thickness(20, 1, 20, 0);
                     }
-                    else if (ia > 0 && ia == (findArticles.Count - 1) && Convert.ToInt32(FindArticleCntLabel.Text) > findArticles.Count)
+                    else if (index > 0 && index == (findArticles.Count - 1) && Convert.ToInt32(FindArticleCntLabel.Text) > findArticles.Count)
                     {
                         grid.Margin = new Thickness(20, 1, 20, 0);
                     }
@@ -270,10 +269,10 @@ namespace TalkApp2BothNew.Pages
 
                     PageStackLayout.Children.Add(grid);
 
-                    TapGestureRecognizer tgrSlider = new TapGestureRecognizer();
+                    TapGestureRecognizer articleTapRecognizer = new TapGestureRecognizer();
                     // Each foreach iteration has its own article variable, so every card's tap
                     // opens its own article.
-                    tgrSlider.Tapped += (s, e) =>
+                    articleTapRecognizer.Tapped += (s, e) =>
                     {
                         try
                         {
@@ -285,7 +284,7 @@ namespace TalkApp2BothNew.Pages
                         }
                     };
 
-                    grid.GestureRecognizers.Add(tgrSlider);
+                    grid.GestureRecognizers.Add(articleTapRecognizer);
 
                     // Rows of 66 and 21 give the card a content height of 87. The image spans both
                     // rows, and the title and author/date line share the star column.
@@ -311,7 +310,7 @@ namespace TalkApp2BothNew.Pages
                     grid.Children.Add(cimg, 0, 0);
                     Grid.SetRowSpan(cimg, 2);
 
-                    Label l = new Label()
+                    Label subjLabel = new Label()
                     {
                         Text = article.ArticleSubj,
                         TextColor = Color.FromHex("383838"),
@@ -320,11 +319,11 @@ namespace TalkApp2BothNew.Pages
                         VerticalOptions = LayoutOptions.Start,
                         Margin = new Thickness(0, 0, 0, 5)
                     };
-                    grid.Children.Add(l, 2, 0);
+                    grid.Children.Add(subjLabel, 2, 0);
 
 
 
-                    StackLayout sl = new StackLayout()
+                    StackLayout authorDateStackLayout = new StackLayout()
                     {
                         Orientation = StackOrientation.Horizontal,
                         HorizontalOptions = LayoutOptions.Fill,
@@ -332,10 +331,10 @@ namespace TalkApp2BothNew.Pages
                         Margin = new Thickness(0, 0, 0, 0),
                         Spacing = 0
                     };
-                    grid.Children.Add(sl, 2, 1);
+                    grid.Children.Add(authorDateStackLayout, 2, 1);
 
 
-                    Label l4 = new Label()
+                    Label editorIconLabel = new Label()
                     {
                         Text = "\uF007",
                         FontFamily = (OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
@@ -345,9 +344,9 @@ namespace TalkApp2BothNew.Pages
                         VerticalOptions = LayoutOptions.Center,
                         Margin = new Thickness(0, 1, 0, 0),
                     };
-                    sl.Children.Add(l4);
+                    authorDateStackLayout.Children.Add(editorIconLabel);
 
-                    Label l5 = new Label()
+                    Label editorLabel = new Label()
                     {
                         Text = article.EditorPseudonym,
                         TextColor = Color.FromHex("000000"),
@@ -357,9 +356,9 @@ namespace TalkApp2BothNew.Pages
                         Margin = new Thickness(3, 0, 0, 0),
                         LineBreakMode = LineBreakMode.TailTruncation
                     };
-                    sl.Children.Add(l5);
+                    authorDateStackLayout.Children.Add(editorLabel);
 
-                    Label l2 = new Label()
+                    Label dateIconLabel = new Label()
                     {
                         Text = "\uF073",
                         FontFamily = (OnPlatform<string>)Application.Current.Resources["FontAwesomeSolid"],
@@ -369,9 +368,9 @@ namespace TalkApp2BothNew.Pages
                         VerticalOptions = LayoutOptions.Center,
                         Margin = new Thickness(16, 0, 0, 0),
                     };
-                    sl.Children.Add(l2);
+                    authorDateStackLayout.Children.Add(dateIconLabel);
 
-                    Label l3 = new Label()
+                    Label dateLabel = new Label()
                     {
                         Text = article.PublicTime.ToString("yyyy/MM/dd"),
                         TextColor = Color.FromHex("888888"),
@@ -381,7 +380,7 @@ namespace TalkApp2BothNew.Pages
                         Margin = new Thickness(3, 0, 0, 0),
                         LineBreakMode = LineBreakMode.TailTruncation
                     };
-                    sl.Children.Add(l3);
+                    authorDateStackLayout.Children.Add(dateLabel);
                 }
             }
             catch (Exception ex)

@@ -115,11 +115,11 @@ namespace TalkApp2BothNew.Pages
                 buyerSexPicker.SelectedIndex = 0;
 
                 // Grouping by City gives each city once, in first-appearance order in zipList.
-                var query1 = from x in ZipHelper.zipList
+                var cities = from x in ZipHelper.zipList
                              group x by x.City into d
                              select new { CityName = d.Key };
 
-                foreach (var item in query1)
+                foreach (var item in cities)
                 {
                     buyerAddrCityPicker.Items.Add(item.CityName);
                 }

@@ -32,7 +32,7 @@ namespace TalkApp2BothNew.Pages
         protected override void OnAppearing()
         {
             //設定 iOS 的狀態列色彩
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 var statusBarStyle = DependencyService.Get<IStatusBarStyleManager>();
                 statusBarStyle.SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
@@ -66,7 +66,7 @@ namespace TalkApp2BothNew.Pages
                 var password = ((PasswordEntry.Text == null) ? "" : PasswordEntry.Text.Trim());
                 // Leading and trailing spaces are removed before validation, so "  abc123 " is
                 // checked as "abc123".
-                if (password == "" || !ValidHelper.IsValidPasswrod(password))
+                if (password == "" || !ValidHelper.IsValidPassword(password))
                 {
                     await DisplayAlert("登入密碼未輸入或格式錯誤", "登入密碼為小寫英文、數字組合，並 6 ~ 15 碼。", "我知道了");
                     return;

@@ -30,7 +30,7 @@ namespace TalkApp2BothNew.Pages
 		{
 			try
 			{
-				if (Device.RuntimePlatform == "iOS")
+				if (Device.RuntimePlatform == Device.iOS)
 				{
 					DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
 				}
@@ -41,9 +41,9 @@ namespace TalkApp2BothNew.Pages
                                                   .Select(x => new { CityName = x.Key }).ToList();
                 if (CityPicker.Items.Count == 0)
                 {
-                    foreach (var id in zipGrouped)
+                    foreach (var city in zipGrouped)
                     {
-                        CityPicker.Items.Add(id.CityName);
+                        CityPicker.Items.Add(city.CityName);
                     }
                 }
 
@@ -77,9 +77,9 @@ namespace TalkApp2BothNew.Pages
             // The area list is rebuilt for each city change, so it never holds areas from an
             // earlier city.
             CityAreaPicker.Items.Clear();
-            foreach (var id in ZipHelper.zipList.Where(x => x.City == picker.SelectedItem.ToString()))
+            foreach (var zip in ZipHelper.zipList.Where(x => x.City == picker.SelectedItem.ToString()))
             {
-                CityAreaPicker.Items.Add(id.AreaName);
+                CityAreaPicker.Items.Add(zip.AreaName);
             }
         }
 
@@ -141,7 +141,7 @@ namespace TalkApp2BothNew.Pages
                 }
                 // The password and its confirmation are both trimmed before they are compared, so
                 // they can differ only in surrounding spaces and still pass.
-                if (password == "" || !ValidHelper.IsValidPasswrod(password))
+                if (password == "" || !ValidHelper.IsValidPassword(password))
                 {
                     ErrorLabel.Text = "密碼未輸入或格式錯誤";
                     await DisplayAlert("密碼未輸入或格式錯誤", "小寫英文、數字組合，並 6 ~ 15 碼", "我知道了");
@@ -181,16 +181,16 @@ namespace TalkApp2BothNew.Pages
 
                 #endregion
 
-                RegistrationApiResponse tbResp = await ApiService.Registration(name, sex, email, password, phone, zip, contactAddr);
-                if (!tbResp.Result)
+                RegistrationApiResponse response = await ApiService.Registration(name, sex, email, password, phone, zip, contactAddr);
+                if (!response.Result)
                 {
-                    await DisplayAlert("註冊失敗", tbResp.CustErrMsg, "我知道了");
+                    await DisplayAlert("註冊失敗", response.CustErrMsg, "我知道了");
                     return;
                 }
 
                 // The member is saved before the info is refreshed, so the refresh can read the
                 // new member.
-                App.SaveMember(tbResp.Member);
+                App.SaveMember(response.Member);
                 App.RefreshMemberInfo();
 
                 await DisplayAlert("註冊成功", "", "我知道了");

@@ -65,11 +65,11 @@ namespace TalkApp2BothNew.Pages
                     if (!App.StatusBarHeightIsSetting)  //狀態列部份; 設定只作一次
                     {
                         App.StatusBarHeightIsSetting = true;
-                        if (Device.RuntimePlatform == "iOS")
+                        if (Device.RuntimePlatform == Device.iOS)
                         {
-                            var safeInsest = On<iOS>().SafeAreaInsets();
-                            App.StatusBarHeight = safeInsest.Top;
-                            statusBarRow.Height = safeInsest.Top;
+                            var safeAreaInsets = On<iOS>().SafeAreaInsets();
+                            App.StatusBarHeight = safeAreaInsets.Top;
+                            statusBarRow.Height = safeAreaInsets.Top;
                             // The status bar row is sized by hand to the top inset, so the
                             // safe-area padding is turned off to avoid insetting twice.
                             On<iOS>().SetUseSafeArea(false);
@@ -80,7 +80,7 @@ namespace TalkApp2BothNew.Pages
                         }
                     }
 
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         // Runs on every first appearance, since another page may have changed the
                         // status bar style.

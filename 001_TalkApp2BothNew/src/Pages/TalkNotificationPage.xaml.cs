@@ -52,11 +52,11 @@ namespace TalkApp2BothNew.Pages
                     if (!App.StatusBarHeightIsSetting)
                     {
                         App.StatusBarHeightIsSetting = true;
-                        if (Device.RuntimePlatform == "iOS")
+                        if (Device.RuntimePlatform == Device.iOS)
                         {
-                            var safeInsest = On<iOS>().SafeAreaInsets();
-                            App.StatusBarHeight = safeInsest.Top;
-                            statusBarRow.Height = safeInsest.Top;
+                            var safeAreaInsets = On<iOS>().SafeAreaInsets();
+                            App.StatusBarHeight = safeAreaInsets.Top;
+                            statusBarRow.Height = safeAreaInsets.Top;
                             On<iOS>().SetUseSafeArea(false);
                         }
                         else
@@ -65,7 +65,7 @@ namespace TalkApp2BothNew.Pages
                         }
                     }
 
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
                     }

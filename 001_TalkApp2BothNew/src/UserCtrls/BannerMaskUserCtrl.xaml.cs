@@ -104,12 +104,12 @@ namespace TalkApp2BothNew.UserCtrls
                         App.NavigateRootPage(new WebViewPage($"{App.talkUri}/{_appBannerHp.ActionLink}", "行動購物", "Shopping", TitleLeftIconEnum.MenuIcon), true);
                         break;
                     case 3:
-                        var ta = new Models.TsAuctionListModel
+                        var auction = new Models.TsAuctionListModel
                         {
                             AuctionID = _appBannerHp.ActionID.Value,
                             AuctionName = _appBannerHp.ActionName
                         };
-                        App.NavigateRootPage(new AuctionPage("", ta, "", AuctionPage.BrowserAction.None, TitleLeftIconEnum.MenuIcon), true);
+                        App.NavigateRootPage(new AuctionPage("", auction, "", AuctionPage.BrowserAction.None, TitleLeftIconEnum.MenuIcon), true);
                         break;
                     case 32767:
                         await App.OpenBrowser(_appBannerHp.ActionLink);
