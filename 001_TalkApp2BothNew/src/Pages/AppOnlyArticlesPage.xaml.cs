@@ -60,7 +60,7 @@ namespace TalkApp2BothNew.Pages
 
                     // The status bar colour is set through a platform service only on iOS. Other
                     // platforms colour row 0 with the BoxView.
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         var statusBarStyleManager = DependencyService.Get<Interfaces.IStatusBarStyleManager>();
                         statusBarStyleManager.SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);

@@ -34,7 +34,7 @@ namespace TalkApp2BothNew.Pages {
         public AppOnlyTsAuctionsPage() {
             InitializeComponent();
 
-            // : pageScrollView 滑到底下
+            // pageScrollView 滑到底下
             pageScrollView.Scrolled += async (sender, e) => {
                 var scrollView = (ScrollView)sender;
                 if (_hasMore && !_loading) {
@@ -93,7 +93,7 @@ namespace TalkApp2BothNew.Pages {
             }
         }
 
-        // : 取得並顯示競標資料
+        // 取得並顯示競標資料
         private async Task BringPageData() {
             procUserCtrl.IsVisible = true;
 
@@ -255,12 +255,12 @@ namespace TalkApp2BothNew.Pages {
             }
         }
 
-        // : 開啟 Menu
+        // 開啟 Menu
         private void OnMenuTapped(object sender, EventArgs e) {
             MenuUserControl.Show();
         }
 
-        // : Android 當使用者按下返回按鍵被觸發的事件，Windows/UWP 平台目前尚無返回按鍵
+        // Android 當使用者按下返回按鍵被觸發的事件，Windows/UWP 平台目前尚無返回按鍵
         protected override bool OnBackButtonPressed() {
             return App.NavigatePopPage();
         }

@@ -39,7 +39,7 @@ namespace TalkApp2BothNew.Pages
             }
 
             //Check iOS and change the statusbar
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 // iOSの場合
                 DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);

@@ -87,7 +87,7 @@ namespace TalkApp2BothNew.Pages
                         return;
                     }
 
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         var statusBarStyleManager = DependencyService.Get<Interfaces.IStatusBarStyleManager>();
                         statusBarStyleManager.SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);

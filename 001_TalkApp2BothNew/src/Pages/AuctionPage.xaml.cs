@@ -202,7 +202,7 @@ namespace TalkApp2BothNew.Pages
                     if (myInfo != null && myInfo.LastBidPrice != null)
                     {
                         // A member who has already bid sees the "bid again" image instead.
-                        bidImage.Source = (FileImageSource)"AuctionBidAgain.png";
+                        bidImage.Source = "AuctionBidAgain.png";
                     }
 
                 }

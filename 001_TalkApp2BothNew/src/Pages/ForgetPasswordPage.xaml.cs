@@ -20,7 +20,7 @@ namespace TalkApp2BothNew.Pages
         protected override void OnAppearing()
         {
             // The status bar style is reapplied on every appearance, and only on iOS.
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 DependencyService.Get<TalkApp2BothNew.Interfaces.IStatusBarStyleManager>()
                     .SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);

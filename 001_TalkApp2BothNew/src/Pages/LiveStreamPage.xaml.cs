@@ -58,7 +58,7 @@ namespace TalkApp2BothNew.Pages
                 if (!App.StatusBarHeightIsSetting)
                 {
                     App.StatusBarHeightIsSetting = true;
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         Thickness inset =
                              On<iOS>().SafeAreaInsets();
@@ -74,7 +74,7 @@ namespace TalkApp2BothNew.Pages
                     }
                 }
 
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                     DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
 
                 if (!App.CheckNetworkAccess())
@@ -151,7 +151,7 @@ namespace TalkApp2BothNew.Pages
 
         private async void VideoImageTapped(object sender, EventArgs e)
         {
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 await DisplayAlert("請直接點擊影片", "iOS 用戶可直接點擊影片進行全螢幕播放", "OK");
             }

@@ -40,7 +40,7 @@ namespace TalkApp2BothNew.Pages
                 if (navigateFirst)
                 {
                     //設定 iOS 的狀態列色彩
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
                     }

@@ -100,7 +100,7 @@ namespace TalkApp2BothNew.Pages
                     // XAML reads through x:Static when later pages are built; this page sets
                     // statusBarRow directly because its own row was already sized before the value
                     // existed.
-                    if (Device.RuntimePlatform == "iOS")
+                    if (Device.RuntimePlatform == Device.iOS)
                     {
                         Thickness thickness = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<iOS>());
                         App.StatusBarHeight = thickness.Top;
@@ -117,7 +117,7 @@ namespace TalkApp2BothNew.Pages
                     }
                 }
 
-                if (Device.RuntimePlatform == "iOS")
+                if (Device.RuntimePlatform == Device.iOS)
                 {
                     DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
                 }

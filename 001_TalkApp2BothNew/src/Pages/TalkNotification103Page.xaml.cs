@@ -5,7 +5,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
-using PageOrien = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page;
 
 using TalkApp2BothNew.Enums;
 
@@ -78,11 +77,11 @@ namespace TalkApp2BothNew.Pages
                         {
                             //設定 statusBar的Row , height 
                             //透過此法，以適應不同 type 的 iphone
-                            Thickness safe = PageOrien.SafeAreaInsets(On<iOS>());
+                            Thickness safe = Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SafeAreaInsets(On<iOS>());
                             App.StatusBarHeight = safe.Top;
                             statusBarRow.Height = safe.Top;
                             //關掉這個 否則 App.StatusBarHeight 會被蓋掉
-                            PageOrien.SetUseSafeArea(On<iOS>(), false);
+                            Xamarin.Forms.PlatformConfiguration.iOSSpecific.Page.SetUseSafeArea(On<iOS>(), false);
                         }
                         else
                         {

@@ -73,7 +73,7 @@ namespace TalkApp2BothNew.Pages
         protected override void OnAppearing()
         {
             //iOSの場合、ステータスバーのスタイルを設定
-            if (Device.RuntimePlatform == "iOS")
+            if (Device.RuntimePlatform == Device.iOS)
             {
                 DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(App.AppTheme.StatusBarBgColor.GetHexString(), App.AppTheme.StatusBarTextColor);
             }
