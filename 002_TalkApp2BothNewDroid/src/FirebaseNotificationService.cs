@@ -73,12 +73,12 @@ namespace TalkApp2BothNew.Droid
 
             // From API 26 a notification without a channel is not shown. The channel is created in
             // MainActivity.
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 26)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
                 builder.SetChannelId(App.AndroidNotificationChannelID);
             }
 
-            if ((int)Android.OS.Build.VERSION.SdkInt >= 21)
+            if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.Lollipop)
             {
                 builder.SetVisibility(NotificationVisibility.Public); // 锁屏时显示
 

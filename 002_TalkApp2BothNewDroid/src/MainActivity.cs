@@ -77,7 +77,7 @@ namespace TalkApp2BothNew.Droid
         void CreateNotificationChannel()
         {
             // Notification channels exist only from API 26.
-            if ((int)Android.OS.Build.VERSION.SdkInt < 26)
+            if (Build.VERSION.SdkInt < BuildVersionCodes.O)
             {
                 return;
             }

@@ -30,6 +30,8 @@ namespace Android.OS
 
     public enum BuildVersionCodes
     {
+        Lollipop = 21,
+        M = 23,
         O = 26
     }
 

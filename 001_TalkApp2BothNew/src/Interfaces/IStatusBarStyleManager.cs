@@ -7,6 +7,6 @@ namespace TalkApp2BothNew.Interfaces
         /// <summary>
         /// The text style is set with the background colour so text stays readable against it.
         /// </summary>
-        void SetStatusBarStyle(string bgColorRGB, StatusBarTextEnum flag);
+        void SetStatusBarStyle(string bgColorRGB, StatusBarTextEnum textColor);
     }
 }

@@ -72,7 +72,7 @@ namespace TalkApp2BothNew.Pages
             if( Device.RuntimePlatform == Device.iOS )
                 DependencyService.Get<IStatusBarStyleManager>().SetStatusBarStyle(   //依 iOS 的 MainPage1 的主題色設定狀態列
                     bgColorRGB: App.AppTheme.StatusBarBgColor.GetHexString(),
-                    flag: App.AppTheme.StatusBarTextColor
+                    textColor: App.AppTheme.StatusBarTextColor
                 );
         }
 

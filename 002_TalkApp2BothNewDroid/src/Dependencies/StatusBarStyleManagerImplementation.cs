@@ -15,16 +15,16 @@ namespace TalkApp2BothNew.Droid.Dependencies
     public class StatusBarStyleManagerImplementation : IStatusBarStyleManager
     {
         [Obsolete]
-        public void SetStatusBarStyle(string bgColorRGB, StatusBarTextEnum flag)
+        public void SetStatusBarStyle(string bgColorRGB, StatusBarTextEnum textColor)
         {
             // SetStatusBarColor exists only from API 21; older devices are left unchanged.
-            if ((int)Build.VERSION.SdkInt >= 21)
+            if (Build.VERSION.SdkInt >= BuildVersionCodes.Lollipop)
             {
                 var currentWindow = GetCurrentWindow();
                 // ParseColor accepts forms like "#RRGGBB" and throws for strings it cannot parse.
                 currentWindow.SetStatusBarColor(Android.Graphics.Color.ParseColor(bgColorRGB));
                 // A light status bar (API 23 on) draws dark text and icons.
-                if ((int)Build.VERSION.SdkInt >= 23 && flag == StatusBarTextEnum.Dark)
+                if (Build.VERSION.SdkInt >= BuildVersionCodes.M && textColor == StatusBarTextEnum.Dark)
                 {
                     currentWindow.DecorView.SystemUiVisibility = (StatusBarVisibility)SystemUiFlags.LightStatusBar;
                 }
@@ -39,8 +39,8 @@ namespace TalkApp2BothNew.Droid.Dependencies
         private Window GetCurrentWindow()
         {
             // Throws InvalidCastException unless the current Forms context is MainActivity.
-            var x = (MainActivity)Xamarin.Forms.Forms.Context;
-            var currentWindow = x.Window;
+            var activity = (MainActivity)Xamarin.Forms.Forms.Context;
+            var currentWindow = activity.Window;
             // The bar colour is drawn only once translucent status is cleared and the window draws
             // system bar backgrounds.
             currentWindow.ClearFlags(WindowManagerFlags.TranslucentStatus);
